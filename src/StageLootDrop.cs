@@ -1,0 +1,5 @@
+public class StageLootDrop
+{
+    public Inventory FirstWinningTdItems { get; set; }
+    public Inventory Items { get; set; }
+}

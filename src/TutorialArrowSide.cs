@@ -1,0 +1,8 @@
+/// <summary>
+/// Left is 0 and the default side.
+/// </summary>
+public enum TutorialArrowSide
+{
+    Left,
+    Right
+}
