@@ -116,8 +116,7 @@ public class AiPlayer : MonoBehaviour
         if (MatchLaunchParams.Inst.Stage != null)
         {
             var ai = MatchLaunchParams.Inst.Stage.StageAiType;
-            // The upper bound is AiSwitchTaskAlertnessMax, not a reaction-time maximum.
-            _reactionTime = UnityEngine.Random.Range(ai.AiReactionTimeMin, ai.AiSwitchTaskAlertnessMax);
+            _reactionTime = UnityEngine.Random.Range(ai.AiReactionTimeMin, ai.AiReactionTimeMax);
             _alertedness = UnityEngine.Random.Range(ai.AiSwitchTaskAlertnessMin, ai.AiSwitchTaskAlertnessMax);
             // Player is assigned only when a stage is set. Without a stage it stays null, and Seek
             // and Update will fail.

@@ -45,7 +45,7 @@ public class Analytics : MonoBehaviour {
             if (IsFirstRun) {
                 var event_args = ABVariables.Inst.Values;
                 event_args["version"] = CurrentBundleVersion.version + (Debug.isDebugBuild ? "_dev" : string.Empty);
-                FlurryAndroid.LogEvent("Application:First_Launch", ABVariables.Inst.Values);
+                FlurryAndroid.LogEvent("Application:First_Launch", event_args);
                 PlayerPrefs.SetInt("hasRunApp", 1);
             }
 

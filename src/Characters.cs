@@ -118,7 +118,7 @@ public static class Characters
 		return _data[character];
 	}
 
-	public static string PlayerCategoryAbbreviation(PlayerCategory playerCategory)
+	public static string PlayerCategoryAbbreviation(this PlayerCategory playerCategory)
 	{
 		switch(playerCategory)
 		{

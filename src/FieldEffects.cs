@@ -170,7 +170,7 @@ public class FieldEffects : MonoBehaviour
             {
                 for(var i = 0; i < item.Quantity; i++)
                 {
-                    var uiItem = UiInventoryItemFactory.CreateClickable(item.Item);
+                    var uiItem = UiInventoryItemFactory.CreateClickable(item.Item, 1);
                     
                     uiItem.transform.SetParent(cam.FieldEffectsContainer, false);
                     uiItem.GetComponent<RectTransform>().anchorMin = new Vector2(0.5f,0.5f);

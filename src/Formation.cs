@@ -31,19 +31,19 @@ public static class FormationManager
         return RouteManager.Inst[r];
     }
 	
-    public static int NumPlayers(FormationEnum formation)
+    public static int NumPlayers(this FormationEnum formation)
     {
         switch (formation)
         {
             case FormationEnum.SingleBack_Seven:
-                return (int)FormationSingleBack_7.Num;
+                return (int)FormationSingleBack_7.Bench;
             case FormationEnum.ThreeFour_Seven:
-                return (int)Formation34_7.Num;
+                return (int)Formation34_7.Bench;
         }
 
         throw new UnityException("formation not registered "+formation);
     }
-    public static bool IsOffenseFormation(FormationEnum formation)
+    public static bool IsOffenseFormation(this FormationEnum formation)
     {
         switch (formation)
         {

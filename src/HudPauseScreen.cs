@@ -14,13 +14,17 @@ public class HudPauseScreen : MonoBehaviour
     public event Action OnResumeClicked;
 
     /// <summary>
-    /// Gives the HUD's team touchdowns until its drive target is met; the stars argument is not
-    /// read, so every debug button, "Lose" included, ends the same way.
+    /// Gives the HUD's team touchdowns until its drive target is met; with 0 stars ("Lose") it
+    /// fails drives past the allowance instead.
     /// </summary>
     private void ForceWin(int stars)
     {
         var t = GetComponentInParent<HudRoot>().Team;
-        while (t.SuccessfulDrives < t.SuccessfulDrivesRequired)
+        while (stars == 0 && t.FailedDrives <= t.FailedDrivesAllowed)
+        {
+            t.RecordDriveFailed();
+        }
+        while (stars > 0 && t.SuccessfulDrives < t.SuccessfulDrivesRequired)
         {
             // Offense is set before each touchdown so the touchdown counts for this team.
             Team.setOffense(t);

@@ -55,7 +55,7 @@ public class InfoTextManager : MonoBehaviour {
       delay += entry.Delay;
       _pending.Add(new InfoTextEntry {
         Text = entry.Text,
-        Duration = i + 1 < entries.Count ? entries[i + 1].Duration : 40,
+        Duration = entry.Duration,
         Delay = delay
       });
     }

@@ -282,11 +282,11 @@ public class InputManager : MonoBehaviour
         var hiked = false;
         // A quick tap (under 0.2 s) on a hike-capable teammate while lined up hikes to him; under
         // a tutorial lock this works only for the QB while route dragging is the enabled action.
-        if (Match.Inst.PlayStage == PlayStageEnum.LinedUp && drag.player != null && drag.player.canReceiveHike && drag.player.Team == team && !drag.hasStartedDrag && !drag.isButtonPress && (!_enabledAction.HasValue || (_enabledAction.Value == InputAction.DragPlayerRoute && drag.player.PlayerCategory == PlayerCategory.QB)))
+        if (Match.Inst.PlayStage == PlayStageEnum.LinedUp && drag.player != null && drag.player.canReceiveHike && drag.player.Team == team && !drag.hasStartedDrag && !drag.isButtonPress && (!_enabledAction.HasValue || (_enabledAction.Value == InputAction.DragPlayerRoute && drag.player.PlayerCategory == PlayerCategory.Quarterback)))
         {
             if (Time.timeSinceLevelLoad - drag.pressTime < 0.2f)
             {
-				if (!_disableHiketoQB || drag.player.PlayerCategory != PlayerCategory.QB){
+				if (!_disableHiketoQB || drag.player.PlayerCategory != PlayerCategory.Quarterback){
 	                Football.Inst.player.HikeBall(drag.player);
 					hiked = true;
 				}

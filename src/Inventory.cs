@@ -1,3 +1,5 @@
+using Random = UnityEngine.Random;
+using System;
 using UnityEngine;
 using System.Collections.Generic;
 using System.Linq;

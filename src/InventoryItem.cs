@@ -51,16 +51,16 @@ public struct InventoryItem : IEquatable<InventoryItem> {
   /// </summary>
   public InventoryItemType Type {
     get {
-      if (_lootId >= (int)Gear.RustySword &&
-        _lootId <= (int)Gear.TitaniumWar_Hammer) {
+      if (_lootId >= (int)Gear.InventoryGearStart &&
+        _lootId <= (int)Gear.Max) {
         return InventoryItemType.Gear;
       }
-      if (_lootId >= (int)Consumable.HealthFullPotion &&
-        _lootId <= (int)Consumable.RedChewChewBar) {
+      if (_lootId >= (int)Consumable.InventoryConsumableStart &&
+        _lootId <= (int)Consumable.Max) {
         return InventoryItemType.Consumable;
       }
-      if (_lootId >= (int)Character.TrainingThief &&
-        _lootId <= (int)Character.TrainingAdept) {
+      if (_lootId >= (int)Character.InventoryCharacterStart &&
+        _lootId <= (int)Character.Max) {
         return InventoryItemType.PlayerCard;
       }
       throw new UnityException("invalid loot Id: " + _lootId);
@@ -178,20 +178,20 @@ public struct InventoryItem : IEquatable<InventoryItem> {
   public static InventoryItem CreateGear() {
     // Random.Range with ints excludes the upper bound, hence the +1 so the last enum member can be
     // picked.
-    return new InventoryItem((Gear) UnityEngine.Random.Range((int) Gear.RustySword, (int) Gear.TitaniumWar_Hammer + 1));
+    return new InventoryItem((Gear) UnityEngine.Random.Range((int) Gear.InventoryGearStart, (int) Gear.Max + 1));
   }
 
   public static InventoryItem CreateCharacter() {
-    return new InventoryItem((Character) UnityEngine.Random.Range((int) Character.TrainingThief, (int) Character.TrainingAdept + 1));
+    return new InventoryItem((Character) UnityEngine.Random.Range((int) Character.InventoryCharacterStart, (int) Character.Max + 1));
   }
 
   public static InventoryItem CreateOffensePlayer() {
       // Draws from the same full character range as CreateCharacter.
-      return new InventoryItem((Character) UnityEngine.Random.Range((int) Character.TrainingThief, (int) Character.TrainingAdept + 1)); 
+      return new InventoryItem((Character) UnityEngine.Random.Range((int) Character.InventoryCharacterStart, (int) Character.Max + 1)); 
   }
 
   public static InventoryItem CreateConsumable() {
-    return new InventoryItem((Consumable) UnityEngine.Random.Range((int) Consumable.HealthFullPotion, (int) Consumable.RedChewChewBar + 1));
+    return new InventoryItem((Consumable) UnityEngine.Random.Range((int) Consumable.InventoryConsumableStart, (int) Consumable.Max + 1));
   }
 
 }

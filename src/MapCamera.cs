@@ -23,7 +23,7 @@ public class MapCamera : MonoBehaviour {
         // Stops any running tweens on this transform so a new focus call does not fight an old
         // one.
         transform.DOKill();
-        if (focusMode == MapCameraFocusModeEnum.Directional)
+        if (focusMode == MapCameraFocusModeEnum.Direct)
         {
             transform.rotation = CameraRotation;
             var inverseDirectionFromFullCenterToSelectedCenter = (UnitedStates.FullRegion.Bounds.center - UnitedStates.SelectedRegionDefinition.Bounds.center);

@@ -418,10 +418,10 @@ public class Match : MonoBehaviour
         }
         else
         {
-            if (reason == PlayEndReasonEnum.OutOfBounds || reason == PlayEndReasonEnum.Incomplete)
+            if (reason == PlayEndReasonEnum.OutOfBounds || reason == PlayEndReasonEnum.Tackled)
             {
-                // Only these reasons move the line from the given position; other reasons keep the
-                // line as already set elsewhere.
+                // The ball carrier's spot sets the new line; an incomplete pass keeps the line where
+                // it was.
                 LineOfScrimmage = position.y;
             }
 

@@ -747,7 +747,7 @@ public class Player: MonoBehaviour
 					defensivePlayer._opposingTeamCollider.sharedMaterial = _lowFrictionMaterial;
 
                     // One coin flip sets both the sideways push direction and, when no spin is
-                    // chosen, the reported Left or Right evade type, so the animation matches the
+                    // chosen, the reported SpinLeft or SpinRight evade type, so the animation matches the
                     // push.
                     var direction = UnityEngine.Random.value > 0.5f;
 
@@ -760,7 +760,7 @@ public class Player: MonoBehaviour
                     offensivePlayer._onGotBlockedEvaded.OnNext(new PlayerGotBlockedEvadeInfo
                     {
                         Other = defensivePlayer,
-                        EvadeType = UnityEngine.Random.value > 0.5f ? EvadeType.Spin : (direction ? EvadeType.Left : EvadeType.Right)
+                        EvadeType = UnityEngine.Random.value > 0.5f ? EvadeType.Swim : (direction ? EvadeType.SpinLeft : EvadeType.SpinRight)
                     });
 
                     offensivePlayer._rigidBody.AddForce(evadeDir * offensivePlayer._rigidBody.mass * 250);

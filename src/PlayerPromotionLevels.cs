@@ -14,7 +14,7 @@ public static class PlayerPromotionLevels {
     /// <summary>
     /// Each metal tier shares one colour across its three steps.
     /// </summary>
-    public static Color PromotionLevelColor(PromotionLevel p) {
+    public static Color PromotionLevelColor(this PromotionLevel p) {
         switch (p) {
             case PromotionLevel.Bronze:
                 return ColorExtensions.Col(0xA38700);
@@ -45,7 +45,7 @@ public static class PlayerPromotionLevels {
         }
     }
 
-    public static String PromotionLevelName(PromotionLevel p) {
+    public static String PromotionLevelName(this PromotionLevel p) {
         switch (p) {
             case PromotionLevel.Bronze:
                 return "Bronze";
@@ -90,7 +90,7 @@ public static class PlayerPromotionLevels {
     public static void Register(Character character, PromotionLevel promotionLevel, Gear g0, Gear g1, Gear g2, Gear g3, Gear g4, Gear g5) {
         // Slot 0 marks a level as registered; a second registration for the same character and
         // level throws instead of overwriting.
-        if (_data[(int)character - 5000, (int) promotionLevel, 0] != Gear._none) {
+        if (_data[(int)character - 5000, (int) promotionLevel, 0] != Gear.None) {
             throw new UnityException("already registered promotion level for " + character + " " + promotionLevel);
         }
         int charInd = (int) character - 5000;
@@ -139,7 +139,7 @@ public static class PlayerPromotionLevels {
     }
 
     /// <summary>
-    /// Throws if any slot of any character up to MaxPromotionLevel is still Gear._none.
+    /// Throws if any slot of any character up to MaxPromotionLevel is still Gear.None.
     /// </summary>
     public static void Validate() {
         for (int ci = 0; ci < 8; ci++) {
@@ -147,7 +147,7 @@ public static class PlayerPromotionLevels {
             for (int pli = 0; pli <= (int)MaxPromotionLevel; pli++) {
                 PromotionLevel promotionLevel = (PromotionLevel)pli;
                 for (int slot = 0; slot < SlotCount; slot++) {
-                    if (_data[ci, pli, slot] == Gear._none) {
+                    if (_data[ci, pli, slot] == Gear.None) {
                         throw new UnityException("missing promotion level for " + character + " " + promotionLevel);
                     }
                 }

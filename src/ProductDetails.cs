@@ -96,7 +96,7 @@ public class AppStoreProductDetails {
     }
   }
 
-  public void SetIapProduct(Product product) {
+  public void SetIapProduct(UnityEngine.Purchasing.Product product) {
     this._product = product;
   }
 
@@ -108,14 +108,14 @@ public class AppStoreProductDetails {
     }
   }
 
-  public Product IapProduct {
+  public UnityEngine.Purchasing.Product IapProduct {
     get {
       return this._product;
     }
   }
 
 
-  public void InitializeWithProduct(Product product) {
+  public void InitializeWithProduct(UnityEngine.Purchasing.Product product) {
     this._product = product;
   }
 }

@@ -346,8 +346,8 @@ public class Team : MonoBehaviour
 
     public void Start() {
         _stage = MatchLaunchParams.Inst.Stage;
-        // AI runs for this side only when the match type marks the side's controller as 1.
-        AiPlayDirector.enabled = 1 == (_teamEnum == _stage.User1HomeAway ? _stage.MatchType.User1Type : _stage.MatchType.User2Type);
+        // AI runs for this side only when the match type marks the side's controller as Ai.
+        AiPlayDirector.enabled = UserType.Ai == (_teamEnum == _stage.User1HomeAway ? _stage.MatchType.User1Type : _stage.MatchType.User2Type);
 
         if (_stage.User1HomeAway == _teamEnum) {
             TeamData = TeamManager.Selected;
@@ -461,7 +461,7 @@ public class Team : MonoBehaviour
         get {
             // Only occupied slots count; if no slot is filled, Average throws on the empty
             // sequence.
-            return _positionToPlayer.Where(p => p != null).Average(p => p.PlayerData.Speed);
+            return (float)_positionToPlayer.Where(p => p != null).Average(p => p.PlayerData.Speed);
         }
     }
 

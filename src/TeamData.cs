@@ -310,9 +310,9 @@ public class TeamData
 
 	public void AutoFillFormations()
 	{
-		// Walks every formation value from NFLBallOffense to NFLPuntFormation inclusive, so this
+		// Walks every formation value from SingleBack_Seven up to NumFormations, so this
 		// relies on the enum values in that range being contiguous.
-		for(var f = FormationEnum.NFLBallOffense; f <= FormationEnum.NFLPuntFormation; f = f + 1)
+		for(var f = FormationEnum.SingleBack_Seven; f < FormationEnum.NumFormations; f = f + 1)
 		{
 			if (f.IsOffenseFormation())
 			{
@@ -571,9 +571,9 @@ public class TeamData
 	/// Average throws on an empty sequence, so these need at least one active player in the
 	/// formation.
 	/// </summary>
-	public float AveragePlayerSpeed(FormationEnum formation) => ActivePlayers(formation).Average(p => p.Speed);
-	public float AveragePlayerAgility(FormationEnum formation) => ActivePlayers(formation).Average(p => p.Agility);
-	public float AveragePlayerStrength(FormationEnum formation) => ActivePlayers(formation).Average(p => p.Strength);
+	public float AveragePlayerSpeed(FormationEnum formation) => (float)ActivePlayers(formation).Average(p => p.Speed);
+	public float AveragePlayerAgility(FormationEnum formation) => (float)ActivePlayers(formation).Average(p => p.Agility);
+	public float AveragePlayerStrength(FormationEnum formation) => (float)ActivePlayers(formation).Average(p => p.Strength);
 	#endregion
 
 	public int StagesPassed(City city, DifficultyEnum difficulty)
@@ -600,7 +600,7 @@ public class TeamData
 		{
 			return _gold.Value >= details.VirtualCost;
 		}
-		else if (details.CurrencyType == CurrencyType.None)
+		else if (details.CurrencyType == CurrencyType.Real)
 		{
 			return true;
 		}

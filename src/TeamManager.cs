@@ -30,7 +30,7 @@ public static class TeamManager {
 	static List<SaveDetails> _saves = new List<SaveDetails>{
 		new SaveDetails{Path = Application.persistentDataPath + "/save1.dat", Format = SaveFormat.Jwt},
 		new SaveDetails{Path = Application.persistentDataPath + "/save2.dat", Format = SaveFormat.Jwt},
-		new SaveDetails{Path = Application.persistentDataPath + "/save3.json", Format = Debug.isDebugBuild ? SaveFormat.PlainText : SaveFormat.CompressedBase64Binary},
+		new SaveDetails{Path = Application.persistentDataPath + "/save3.json", Format = Debug.isDebugBuild ? SaveFormat.PlainText : SaveFormat.None},
 	};
 
 	static string Key() {

@@ -1,3 +1,4 @@
+using System;
 using System.Collections.Generic;
 using UnityEngine;
 using UniRx;
@@ -156,7 +157,7 @@ public class TutorialScreen : MonoBehaviour
     foreach(var offset in offsets)
       waypoints.Add(waypoints[waypoints.Count-1] + Vector2.Scale(offset, new Vector2(1f, player.Team.Direction)));
 
-    var routeOverlay = _overlays.FlyInThroughWaypoints(text, waypoints, false, initialDelay, maxRepeats: maxRepeats);
+    var routeOverlay = _overlays.FlyInThroughWaypoints(text, waypoints, false, initialDelay, maxLoops: maxRepeats);
 
     // Only route dragging is allowed while the route is forced. The Do below ends touches and
     // re-enables every action once any result arrives.
@@ -380,22 +381,22 @@ public class TutorialScreen : MonoBehaviour
     var stack = Observable.Return(Unit.Default);
     // Phases are compared in order. The chain starts at the first unfinished phase and runs every
     // later step in sequence, each beginning when the previous one emits.
-    if(MatchLaunchParams.Inst.TutorialPhase <= TutorialPhase.RunningBeforeJuking)
+    if(MatchLaunchParams.Inst.TutorialPhase <= TutorialDirectLaunchPhase.First)
       stack = stack.SelectMany(_ => RunTutorial1());
 
-    if(MatchLaunchParams.Inst.TutorialPhase <= TutorialPhase.BasicPassingComplete)
+    if(MatchLaunchParams.Inst.TutorialPhase <= TutorialDirectLaunchPhase.Second)
       stack = stack.SelectMany(_ => RunTutorial2());
 
-    if(MatchLaunchParams.Inst.TutorialPhase <= TutorialPhase.PassingAfterJuking)
+    if(MatchLaunchParams.Inst.TutorialPhase <= TutorialDirectLaunchPhase.Third)
       stack = stack.SelectMany(_ => RunTutorial3());
 
-    if(MatchLaunchParams.Inst.TutorialPhase <= TutorialPhase.BlockingBeforeJuking)
+    if(MatchLaunchParams.Inst.TutorialPhase <= TutorialDirectLaunchPhase.Fourth)
       stack = stack.SelectMany(_ => RunTutorial4());
 
-    if(MatchLaunchParams.Inst.TutorialPhase <= TutorialPhase.BlockingAfterJuking)
+    if(MatchLaunchParams.Inst.TutorialPhase <= TutorialDirectLaunchPhase.Fifth)
       stack = stack.SelectMany(_ => RunTutorial5());
 
-    if(MatchLaunchParams.Inst.TutorialPhase <= TutorialPhase.Completion)
+    if(MatchLaunchParams.Inst.TutorialPhase <= TutorialDirectLaunchPhase.Completion)
       stack = stack.SelectMany(_ => RunTutorialCompletion());
 
     // ForceCompletion skips the remaining steps. Either path records the stage as complete and

@@ -1,3 +1,4 @@
+using System;
 using UnityEngine;
 using UnityEngine.UI;
 using MiniJSONV;
@@ -46,7 +47,7 @@ public class UiAccountScreen : UiScreen {
 		.AddTo(this);
 
 		_teamNameButton.OnClickAsObservable()
-			.SelectMany(_ => _uiRoot.ShowInputBox("Team Name:", "Save Name", "Team Name",TeamManager.Selected.Name.Value,30,allowsNewLines:true))
+			.SelectMany(_ => _uiRoot.ShowInputBox("Team Name:", "Save Name", "Team Name",TeamManager.Selected.Name.Value,30,allowCancel:true))
 			.Where(newName=>newName != null)
 			.Subscribe(newName => {
 				TeamManager.Selected.Name.Value = newName;

@@ -77,7 +77,7 @@ public class UiFormation : MonoBehaviour {
     /// </summary>
     private Type FormationToEnumType(FormationEnum formation) {
         switch (formation) {
-            case FormationEnum.Standard_7:
+            case FormationEnum.SingleBack_Seven:
                 return typeof(FormationSingleBack_7);
             case FormationEnum.ThreeFour_Seven:
                 return typeof(Formation34_7);

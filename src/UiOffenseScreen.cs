@@ -1,3 +1,4 @@
+using System;
 using System.Linq;
 using DG.Tweening;
 using UniRx;
@@ -129,13 +130,13 @@ public class UiOffenseScreen : UiScreen {
             var positionName = FormationManager.Position(_activeFormation.Formation, i).abbreviation;
             if (_team.HasPlayer(_activeFormation.Formation, i)) {
                 var player = _team.Player(_activeFormation.Formation, i);
-                // Empty slots show Potential when they accept the selected player's category and
-                // Used otherwise; with no selection they show Empty.
-                var state = _selectedBenchPlayer == player ? UiOffensePlayerIconState.Formation_Full_Highlight : UiOffensePlayerIconState.Formation_Full;
+                // Empty slots show EmptyFillable when they accept the selected player's category and
+                // EmptyUnfillable otherwise; with no selection they show Empty.
+                var state = _selectedBenchPlayer == player ? UiOffensePlayerIconState.Formation_FullSelected : UiOffensePlayerIconState.Formation_Full;
                 icon.Set(player, _team.Inventory, i, positionName, state, shouldConsumeExp);
             } else {
                 if (_selectedBenchPlayer != null) {
-                    var state = FormationManager.Position(_activeFormation.Formation, i).type == _selectedBenchPlayer.Category ? UiOffensePlayerIconState.Formation_Potential : UiOffensePlayerIconState.Formation_Used;
+                    var state = FormationManager.Position(_activeFormation.Formation, i).type == _selectedBenchPlayer.Category ? UiOffensePlayerIconState.Formation_EmptyFillable : UiOffensePlayerIconState.Formation_EmptyUnfillable;
                     icon.Set(null, _team.Inventory, i, positionName, state, shouldConsumeExp);
                 } else {
                     icon.Set(null, _team.Inventory, i, positionName, UiOffensePlayerIconState.Formation_Empty, shouldConsumeExp);    
@@ -172,7 +173,7 @@ public class UiOffenseScreen : UiScreen {
             }
             else {
                 benchIcon.gameObject.SetActive(true);    
-                benchIcon.Set(p, _team.Inventory, null, benchPosition, _selectedBenchPlayer == p ? UiOffensePlayerIconState.Bench_Highlight : UiOffensePlayerIconState.Bench, shouldConsumeExp);    
+                benchIcon.Set(p, _team.Inventory, null, benchPosition, _selectedBenchPlayer == p ? UiOffensePlayerIconState.Bench_ActivatedSelected : UiOffensePlayerIconState.Bench_Activated, shouldConsumeExp);    
             }
             benchIconIndex++;
         }

@@ -17,6 +17,7 @@ public class UiStageLossScreen : MonoBehaviour
     [SerializeField]
     RectTransform _completionBanner;
     Vector2? _completionBannerOriginalPos;
+    CompositeDisposable _disposable;
     [SerializeField]
     RectTransform _completionBannerText;
     [SerializeField]
@@ -75,20 +76,20 @@ public class UiStageLossScreen : MonoBehaviour
 
         gameObject.SetActive(true);
 
-        // A new subscription is added on every activation and is released only when this object is
-        // destroyed. A second activation therefore fires each button's handler twice.
+        // The previous activation's button subscriptions are disposed first, so a tap fires once.
+        _disposable = _disposable.DisposeThenCreate(this);
         _rematchButton.OnClickAsObservable()
             .Subscribe(_ =>
             {
                 DeactivateScreen();
                 _onReplay.OnNext(stage);
-            }).AddTo(this);
+            }).AddTo(_disposable);
         _prevMatchButton.OnClickAsObservable()
             .Subscribe(_ =>
             {
                 DeactivateScreen();
                 _onPreviousStage.OnNext(stage);
-            }).AddTo(this);
+            }).AddTo(_disposable);
 
         // Going back to an earlier match is only possible when the city has a previous one.
         _prevMatchButton.gameObject.SetActive(stage.City.HasPrevCity);

@@ -47,7 +47,7 @@ public class UiStaminaPurchaseOverlay : UiScreen {
                 Products.Inst.Purchase(staminaProduct, "StaminaPurchase");
                 // Close only after an affordable purchase. When the team can't afford it, the
                 // overlay stays open behind the purchase screen.
-                DeactivateScreen(UiScreen.TransitionOut.ToLeft);
+                DeactivateScreen(TransitionOut.ToLeft);
             }
             else {
                 _purchaseScreen.Activate("StaminaPurchase");

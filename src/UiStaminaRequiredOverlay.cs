@@ -1,3 +1,4 @@
+using System;
 using DG.Tweening;
 using UnityEngine;
 using UnityEngine.UI;
@@ -36,18 +37,19 @@ public class UiStaminaRequiredOverlay : UiScreen {
             .Subscribe(_ => _timeUntilRefresh.text = Str.ToStringHhMmSs(team.TimeUntilReset))
             .AddTo(_disposable);
 
-        // The caller gets this subject as the activation result.
+        // The caller gets this subject as the activation result: Purchase once stamina is enough,
+        // Declined on Back.
         Subject<StaminaRequiredResultEnum> onActivateResult = new Subject<StaminaRequiredResultEnum>();
 
         // This closes the overlay once stamina reaches the required amount. It covers a successful
         // purchase here as well as stamina gained elsewhere.
         team.OnStaminaChanged
             .Where(stamina => stamina >= amountRequired)
-            .Subscribe(_ => DeactivateScreen(TransitionOut.ToLeft))
+            .Subscribe(_ => { DeactivateScreen(TransitionOut.ToLeft); Emit(onActivateResult, StaminaRequiredResultEnum.Purchase); })
             .AddTo(_disposable);
 
         _backButton.OnClickAsObservable()
-            .Subscribe(_ => DeactivateScreen(TransitionOut.ToRight))
+            .Subscribe(_ => { DeactivateScreen(TransitionOut.ToRight); Emit(onActivateResult, StaminaRequiredResultEnum.Declined); })
             .AddTo(_disposable);
 
         _purchaseStaminaButton.OnClickAsObservable()
@@ -66,6 +68,11 @@ public class UiStaminaRequiredOverlay : UiScreen {
         }
 
         return onActivateResult;
+    }
+
+    static void Emit(Subject<StaminaRequiredResultEnum> result, StaminaRequiredResultEnum value) {
+        result.OnNext(value);
+        result.OnCompleted();
     }
 
     public override Tween DeactivateScreen(TransitionOut direction) {

@@ -1,13 +1,10 @@
+using System;
 using System.Linq;
 using UnityEngine;
 using UnityEngine.UI;
 using DG.Tweening;
 using UniRx;
 using UnityEngine.EventSystems;
-
-public enum TutorialArrowSide {
-    Left, Right
-}
 
 public class UiTutorialOverlay : MonoBehaviour {
     [SerializeField]

@@ -1,0 +1,96 @@
+// Stand-in for UnityEngine's Vector3 (the engine is not rebuilt; see README).
+using System;
+using System.Globalization;
+
+namespace UnityEngine
+{
+  public struct Vector3 : IEquatable<Vector3>
+  {
+    public float x, y, z;
+
+    public Vector3(float x, float y, float z) { this.x = x; this.y = y; this.z = z; }
+    public Vector3(float x, float y) { this.x = x; this.y = y; z = 0f; }
+
+    public static Vector3 zero { get { return new Vector3(0f, 0f, 0f); } }
+    public static Vector3 one { get { return new Vector3(1f, 1f, 1f); } }
+    public static Vector3 up { get { return new Vector3(0f, 1f, 0f); } }
+    public static Vector3 right { get { return new Vector3(1f, 0f, 0f); } }
+    public static Vector3 forward { get { return new Vector3(0f, 0f, 1f); } }
+
+    public float sqrMagnitude { get { return x * x + y * y + z * z; } }
+    public float magnitude { get { return (float)Math.Sqrt(x * x + y * y + z * z); } }
+
+    public Vector3 normalized
+    {
+      get
+      {
+        float m = magnitude;
+        return m > 1e-5f ? this / m : zero;
+      }
+    }
+
+    public static float Dot(Vector3 a, Vector3 b) { return a.x * b.x + a.y * b.y + a.z * b.z; }
+
+    public static Vector3 Cross(Vector3 a, Vector3 b)
+    {
+      return new Vector3(a.y * b.z - a.z * b.y, a.z * b.x - a.x * b.z, a.x * b.y - a.y * b.x);
+    }
+
+    public static float Distance(Vector3 a, Vector3 b) { return (a - b).magnitude; }
+
+    public static Vector3 LerpUnclamped(Vector3 a, Vector3 b, float t) { return a + (b - a) * t; }
+    public static Vector3 Lerp(Vector3 a, Vector3 b, float t) { return LerpUnclamped(a, b, Mathf.Clamp01(t)); }
+
+    public static Vector3 MoveTowards(Vector3 current, Vector3 target, float maxDistanceDelta)
+    {
+      Vector3 d = target - current;
+      float m = d.magnitude;
+      if (m <= maxDistanceDelta || m == 0f) return target;
+      return current + d / m * maxDistanceDelta;
+    }
+
+    public static Vector3 ClampMagnitude(Vector3 v, float maxLength)
+    {
+      return v.sqrMagnitude > maxLength * maxLength ? v.normalized * maxLength : v;
+    }
+
+    public static Vector3 Scale(Vector3 a, Vector3 b) { return new Vector3(a.x * b.x, a.y * b.y, a.z * b.z); }
+
+    public static Vector3 Reflect(Vector3 inDirection, Vector3 inNormal)
+    {
+      return inDirection - 2f * Dot(inNormal, inDirection) * inNormal;
+    }
+
+    public static float Angle(Vector3 from, Vector3 to)
+    {
+      float denominator = (float)Math.Sqrt(from.sqrMagnitude * to.sqrMagnitude);
+      if (denominator < 1e-15f) return 0f;
+      float dot = Mathf.Clamp(Dot(from, to) / denominator, -1f, 1f);
+      return (float)Math.Acos(dot) * Mathf.Rad2Deg;
+    }
+
+    public static float SignedAngle(Vector3 from, Vector3 to, Vector3 axis)
+    {
+      float angle = Angle(from, to);
+      return Dot(axis, Cross(from, to)) < 0f ? -angle : angle;
+    }
+
+    public static Vector3 operator +(Vector3 a, Vector3 b) { return new Vector3(a.x + b.x, a.y + b.y, a.z + b.z); }
+    public static Vector3 operator -(Vector3 a, Vector3 b) { return new Vector3(a.x - b.x, a.y - b.y, a.z - b.z); }
+    public static Vector3 operator -(Vector3 a) { return new Vector3(-a.x, -a.y, -a.z); }
+    public static Vector3 operator *(Vector3 a, float d) { return new Vector3(a.x * d, a.y * d, a.z * d); }
+    public static Vector3 operator *(float d, Vector3 a) { return new Vector3(a.x * d, a.y * d, a.z * d); }
+    public static Vector3 operator /(Vector3 a, float d) { return new Vector3(a.x / d, a.y / d, a.z / d); }
+    public static bool operator ==(Vector3 a, Vector3 b) { return (a - b).sqrMagnitude < 9.99999944E-11f; }
+    public static bool operator !=(Vector3 a, Vector3 b) { return !(a == b); }
+
+    public bool Equals(Vector3 o) { return x.Equals(o.x) && y.Equals(o.y) && z.Equals(o.z); }
+    public override bool Equals(object o) { return o is Vector3 && Equals((Vector3)o); }
+    public override int GetHashCode() { return HashCode.Combine(x, y, z); }
+
+    public override string ToString()
+    {
+      return string.Format(CultureInfo.InvariantCulture, "({0:F1}, {1:F1}, {2:F1})", x, y, z);
+    }
+  }
+}
