@@ -7,13 +7,15 @@ using UnityEngine.SceneManagement;
 /// The start: plays the Unity player's part for the boot scene. It creates the boot objects in the
 /// order their Awake reads each other, sets Launcher's serialized fields from `field=value`
 /// arguments as the scene file would, runs frames until the scene load that the launch started has
-/// completed, prints the loaded scene and exits.
+/// completed, prints the loaded scene and quits as the player does (OnApplicationQuit, PlayerPrefs
+/// saved).
 /// </summary>
 public static class Program {
   const int MaxFrames = 60 * 60;
 
   public static int Main(string[] args) {
     var scene = Boot(args);
+    EngineLoop.ApplicationQuit();
     Console.WriteLine("Loaded scene: " + (scene ?? "(none)"));
     return scene == null ? 1 : 0;
   }
