@@ -100,9 +100,9 @@ public class PlayerData {
   }
   public void AddExp(int exp) {
     ExpOnLevel += exp;
-    // Levels keep rolling over while enough exp remains and the hero is at or below the team's
-    // hero-level cap; the bound uses <=, so one level past the cap can be gained.
-    while (ExpOnLevel >= ExpRequiredForLevel && ExpLevel <= TeamLevels.Get(Team.ExpLevel).MaxHeroLevel) {
+    // Levels keep rolling over while enough exp remains and the hero is below the team's
+    // hero-level cap.
+    while (ExpOnLevel >= ExpRequiredForLevel && ExpLevel < TeamLevels.Get(Team.ExpLevel).MaxHeroLevel) {
       ExpOnLevel -= ExpRequiredForLevel;
       ExpLevel++;
     }

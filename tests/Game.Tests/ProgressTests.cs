@@ -1,0 +1,257 @@
+using System.Buffers.Text;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using System.Text;
+using UniRx;
+using UnityEngine;
+using Xunit;
+
+/// <summary>
+/// Team progress: saves, stage results, stamina and the launch modes that replay progress.
+/// </summary>
+public class ProgressTests : GameTest {
+  readonly List<string> _errors = new List<string>();
+
+  public ProgressTests() {
+    Application.logMessageReceived += OnLog;
+  }
+
+  public override void Dispose() {
+    Application.logMessageReceived -= OnLog;
+    base.Dispose();
+  }
+
+  void OnLog(string condition, string stackTrace, LogType type) {
+    if (type == LogType.Error || type == LogType.Exception) {
+      _errors.Add(condition);
+    }
+  }
+
+  static Stage Normal(int index) {
+    return StageManager.Inst.StageForIndex(DifficultyEnum.Normal, index);
+  }
+
+  static string Json(TeamData team) {
+    return MiniJSONV.Json.Serialize(team.Serialize());
+  }
+
+  // A new world holding only what the team rules read (StageManager), with the base team selected.
+  static TeamData BaseTeam() {
+    new GameObject("StageManager").AddComponent<StageManager>();
+    TeamManager.InitializeWithBaseTeam();
+    return TeamManager.Selected;
+  }
+
+  // A later start of the program: a fresh world and no team in memory, as in a new process.
+  static string Restart(params string[] args) {
+    EngineLoop.Reset();
+    typeof(TeamManager).GetProperty("Selected").SetValue(null, null);
+    return Program.Boot(args);
+  }
+
+  [Fact]
+  public void MenusHomeSavesTheReplayedWinsAndPersistedLoadsThem() {
+    Assert.Equal("menu", Program.Boot("_launchMode=Menus_Home", "_startupStageIndex=4"));
+    var saved = JWT.JsonWebToken.DecodeToObject<Dictionary<string, object>>(File.ReadAllText(SavePath("save1.dat")), "", shouldVerify: false);
+    var records = saved["StageRecords"].AsJsonListOfObj();
+    Assert.Equal(Enumerable.Range(0, 4).Select(i => (long)Normal(i).Id), records.Select(r => (long)r["Id"]));
+    Assert.All(records, r => Assert.Equal(1L, r["S"]));
+    TeamManager.LoadFromDisk();
+    Assert.Equal(MiniJSONV.Json.Serialize(saved), Json(TeamManager.Selected));
+
+    Assert.Equal("menu", Restart("_launchMode=Persisted"));
+    Assert.All(Enumerable.Range(0, 4), i => Assert.True(TeamManager.Selected.HasWon(Normal(i))));
+    Assert.Empty(_errors);
+  }
+
+  [Fact]
+  public void AnEditedSave1IsSkippedForSave2AndNoValidSaveGivesTheBaseTeam() {
+    Program.Boot("_launchMode=Menus_Home", "_startupStageIndex=2");
+    var before = Json(TeamManager.Selected);
+    var parts = File.ReadAllText(SavePath("save1.dat")).Split('.');
+    var payload = Encoding.UTF8.GetString(Base64Url.DecodeFromChars(parts[1]));
+    parts[1] = Base64Url.EncodeToString(Encoding.UTF8.GetBytes(payload.Replace("\"Gold\":12", "\"Gold\":9999")));
+    File.WriteAllText(SavePath("save1.dat"), string.Join(".", parts));
+
+    Assert.Equal("menu", Restart("_launchMode=Persisted"));
+    Assert.Contains(_errors, e => e.StartsWith("Failed to load from " + SavePath("save1.dat")));
+    Assert.Equal(before, Json(TeamManager.Selected));
+
+    File.WriteAllText(SavePath("save2.dat"), "broken");
+    Assert.Equal("match", Restart("_launchMode=Persisted"));
+    Assert.Contains("All saves are invalid.  Reverting to base team", _errors);
+    Assert.Equal(0, TeamManager.Selected.TotalWins);
+  }
+
+  [Fact]
+  public void OverrideLoadPathLoadsPlainJsonAndFailsLoudly() {
+    Program.Boot("_launchMode=Menus_Home", "_startupStageIndex=2");
+    var before = Json(TeamManager.Selected);
+    var path = SavePath("override.json");
+    File.WriteAllText(path, before);
+    TeamManager.DeleteSaves();
+    Assert.Equal("menu", Restart("_launchMode=Persisted", "_overrideLoadPath=" + path));
+    Assert.Equal(before, Json(TeamManager.Selected));
+
+    File.WriteAllText(path, "not json");
+    Assert.Null(Restart("_launchMode=Persisted", "_overrideLoadPath=" + path));
+    Assert.Contains("UnityException: unable to load from " + path, _errors);
+  }
+
+  [Fact]
+  public void AStageResultGivesExpLootCashAndARecordAndIsSaved() {
+    Program.Boot("_launchMode=Menus_Home", "_startupStageIndex=1");
+    var team = TeamManager.Selected;
+    var stage = Normal(1);
+    var formation = FormationEnum.SingleBack_Seven;
+    var fielded = team.Players(formation).ToList();
+    var exp = fielded.Select(p => p.TotalExp).ToList();
+    var (teamExp, cash, players, sleds) = (team.TotalExp, team.Cash, team.AllPlayers.Count(), team.Inventory.Quantity(Gear.SledPushBronze));
+    var loot = new Inventory();
+    loot.Add(new InventoryItem(Gear.SledPushBronze), 2);
+    loot.Add(new InventoryItem(Character.RookieTE));
+
+    team.RecordStageCompletion(stage, formation, true, loot);
+    Assert.False(team.HasWon(stage));
+    team.ProcessRecordedStage();
+
+    var share = Mathf.CeilToInt(stage.Exp / (float)fielded.Count);
+    Assert.Equal(exp.Select(e => e + share), fielded.Select(p => p.TotalExp));
+    Assert.Equal(teamExp + stage.TeamExp, team.TotalExp);
+    Assert.Equal(cash + stage.Cash, team.Cash);
+    Assert.Equal(sleds + 2, team.Inventory.Quantity(Gear.SledPushBronze));
+    Assert.True(team.HasUnlockedPlayer(Character.RookieTE));
+    Assert.Equal(players + 1, team.AllPlayers.Count());
+    Assert.False(team.Inventory.Contains(Character.RookieTE));
+    Assert.True(team.HasWon(stage));
+    Assert.Null(team.UnprocessedStageRecord);
+    Assert.Empty(team.UnprocessedLoot);
+    Assert.Throws<UnityException>(() => team.ProcessRecordedStage());
+
+    TeamManager.LoadFromDisk();
+    Assert.True(TeamManager.Selected.HasWon(stage));
+  }
+
+  [Fact]
+  public void ReplayedStagesBuyStaminaWithGoldThenForceAResetWhenGoldIsShort() {
+    // 80 stamina covers six 12-stamina stages; the seventh buys Stamina_1 for 20 of the 24 gold
+    // (12 + 12 at team level 2); the fourteenth finds 16 gold (level 3 paid 12) and resets to 60.
+    Assert.Equal("menu", Program.Boot("_launchMode=Menus_Home", "_startupStageIndex=14"));
+    var team = TeamManager.Selected;
+    Assert.Equal(3, team.ExpLevel);
+    Assert.Equal(12 + 12 + 12 - Products.Inst.Details(Product.Stamina_1).VirtualCost, team.Gold);
+    Assert.Equal(1, team.ResetsProcessed);
+    Assert.Equal(60 - 12, team.Stamina);
+    Assert.Equal(Product.Stamina_1, team.NextStaminaPurchaseProduct);
+  }
+
+  [Fact]
+  public void APendingResultIsProcessedAtLaunchThenGearIsEquippedAndBoostersSpent() {
+    Program.Boot("_launchMode=Menus_Home", "_startupStageIndex=1");
+    var team = TeamManager.Selected;
+    var lineman = team.AllPlayers.Single(p => p.Character.Character == Character.RookieOL);
+    var loot = new Inventory();
+    for (int slot = 0; slot < lineman.PromotionLevelRequirementsCount; slot++) {
+      loot.Add(new InventoryItem(lineman.PromotionLevelRequirement(slot).Gear));
+    }
+    loot.Add(new InventoryItem(Consumable.ExpBronze));
+    // A new card: the player it unlocks gets no share of the stage's exp, so it has the least.
+    loot.Add(new InventoryItem(Character.RookieTE));
+    team.RecordStageCompletion(Normal(1), FormationEnum.SingleBack_Seven, true, loot);
+    TeamManager.SaveToDisk();
+
+    Assert.Equal("menu", Restart("_launchMode=Persisted"));
+    team = TeamManager.Selected;
+    Assert.Null(team.UnprocessedStageRecord);
+    Assert.True(team.HasWon(Normal(1)));
+    lineman = team.AllPlayers.Single(p => p.Character.Character == Character.RookieOL);
+    Assert.Equal(PromotionLevel.Bronze2, lineman.PromotionLevel);
+    Assert.False(team.Inventory.Contains(Consumable.ExpBronze));
+    var rookie = team.AllPlayers.Single(p => p.Character.Character == Character.RookieTE);
+    Assert.Equal(ConsumableItems.Get(Consumable.ExpBronze).ExpBoostAmount, rookie.TotalExp);
+  }
+
+  [Fact]
+  public void RemovingMoreThanHeldThrowsAndChangesNothing() {
+    var inventory = new Inventory();
+    inventory.Add(new InventoryItem(Gear.TirePullBronze), 2);
+    var changes = 0;
+    inventory.OnItemQuantityChanged.Subscribe(_ => changes++);
+
+    Assert.Throws<UnityException>(() => inventory.Remove(Gear.TirePullBronze, 3));
+    Assert.Throws<UnityException>(() => inventory.Remove(Gear.SledPushBronze, 1));
+    Assert.Equal(2, inventory.Quantity(Gear.TirePullBronze));
+    Assert.Equal(0, changes);
+
+    inventory.Remove(Gear.TirePullBronze, 2);
+    Assert.False(inventory.Contains(Gear.TirePullBronze));
+    Assert.Empty(inventory.Items);
+  }
+
+  [Fact]
+  public void SpendingMoreGoldOrStaminaThanHeldThrowsAndKeepsTheBalance() {
+    var team = BaseTeam();
+    Assert.Throws<UnityException>(() => team.SpendGold(team.Gold + 1));
+    Assert.Throws<UnityException>(() => team.SpendStamina(team.Stamina + 1));
+    Assert.Equal(12, team.Gold);
+    Assert.Equal(80, team.Stamina);
+    team.SpendStamina(80);
+    Assert.Equal(0, team.Stamina);
+  }
+
+  [Fact]
+  public void TeamExpPassesSeveralLevelsCarryingTheRestAndPayingEachLevelsGold() {
+    var team = BaseTeam();
+    var levelUps = new List<int>();
+    team.OnExpLevelChanged.Subscribe(e => levelUps.Add(e.Level.Level));
+    team.AddExp(25 + 25 + 25 + 7);
+    Assert.Equal(4, team.ExpLevel);
+    Assert.Equal(7, team.ExpOnLevel);
+    Assert.Equal(new[] { 2, 3, 4 }, levelUps);
+    Assert.Equal(12 + 12 + 12 + 0, team.Gold);
+  }
+
+  [Fact]
+  public void PlayerLevelsStopAtTheTeamsMaxHeroLevelUntilTheTeamLevelsUp() {
+    var team = BaseTeam();
+    var player = team.AllPlayers.First();
+    player.AddExp(100000);
+    Assert.Equal(TeamLevels.Get(1).MaxHeroLevel, player.ExpLevel);
+    Assert.Equal(player.ExpRequiredForLevel, player.ExpOnLevel);
+
+    team.AddExp(25);
+    player.AddExp(1);
+    Assert.Equal(TeamLevels.Get(2).MaxHeroLevel, player.ExpLevel);
+    Assert.Equal(1, player.ExpOnLevel);
+  }
+
+  [Fact]
+  public void GearSlotsNeedTheGearAndLevelAndAllSlotsMetPromote() {
+    var team = BaseTeam();
+    var lineman = team.AllPlayers.Single(p => p.Character.Character == Character.RookieOL);
+    var gear = team.Inventory;
+    // Slot 0 wants BenchTrainingBronze (player level 2), slot 4 the Shoes (level 1).
+    Assert.Equal(GearSlotState.Unequippable, lineman.PromotionLevelRequirementState(0, gear));
+    gear.Add(new InventoryItem(lineman.PromotionLevelRequirement(0).Gear));
+    Assert.Equal(GearSlotState.Unequippable_LevelUnmet, lineman.PromotionLevelRequirementState(0, gear));
+    gear.Add(new InventoryItem(lineman.PromotionLevelRequirement(4).Gear));
+    Assert.Equal(GearSlotState.Equippable, lineman.PromotionLevelRequirementState(4, gear));
+    lineman.FulFillPromotionLevelRequirement(4, gear);
+    Assert.Equal(GearSlotState.Equipped, lineman.PromotionLevelRequirementState(4, gear));
+    Assert.Throws<UnityException>(() => lineman.IncreasePromotionLevel());
+
+    for (int slot = 1; slot < lineman.PromotionLevelRequirementsCount; slot++) {
+      if (slot != 4) gear.Add(new InventoryItem(lineman.PromotionLevelRequirement(slot).Gear));
+    }
+    lineman.OverrideExpLevel(2);
+    for (int slot = 0; slot < lineman.PromotionLevelRequirementsCount; slot++) {
+      if (slot != 4) lineman.FulFillPromotionLevelRequirement(slot, gear);
+    }
+    Assert.Equal(0, gear.TotalQuantity);
+    lineman.IncreasePromotionLevel();
+    Assert.Equal(PromotionLevel.Bronze2, lineman.PromotionLevel);
+    Assert.False(lineman.PromotionLevelRequirementIsMet(4));
+    Assert.True(lineman.IsPromotionLevelMaxed());
+  }
+}
