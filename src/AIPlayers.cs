@@ -300,7 +300,10 @@ public class AiPlayer : MonoBehaviour
         else if (_task == PlayerAiTask.PassRush)
         {
             _manTarget = Team.Offense.Player(PlayerCategory.Quarterback);
-            Seek(_manTarget);
+            if (_manTarget != null)
+            {
+                Seek(_manTarget);
+            }
         }
         else if (_task == PlayerAiTask.RushInLaneContainRight)
         {
