@@ -15,24 +15,17 @@ using Xunit;
 /// raises no collisions, so tests move players and send the collision message as the engine would.
 /// </summary>
 public class MatchTests : GameTest {
-  readonly List<string> _errors = new List<string>();
   readonly Stage _stage;
 
   public MatchTests() {
     Assert.Equal("match", Program.Boot("_launchMode=Match", "_startupStageIndex=2"));
     _stage = MatchLaunchParams.Inst.Stage;
-    Application.logMessageReceived += OnLog;
     BuildMatchScene();
   }
 
   public override void Dispose() {
-    Application.logMessageReceived -= OnLog;
     base.Dispose();
-    Assert.Empty(_errors);
-  }
-
-  void OnLog(string message, string stackTrace, LogType type) {
-    if (type == LogType.Error || type == LogType.Exception) _errors.Add(message + "\n" + stackTrace);
+    Assert.Empty(Errors);
   }
 
   static Team Home { get { return Team.home; } }

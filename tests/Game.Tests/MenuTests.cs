@@ -8,22 +8,14 @@ using UnityEngine.UI;
 using Xunit;
 
 public class MenuTests : GameTest {
-  readonly List<string> _errors = new List<string>();
-
   public MenuTests() {
-    Application.logMessageReceived += Logged;
     new GameObject("StageManager").AddComponent<StageManager>();
     TeamManager.InitializeWithBaseTeam();
   }
 
   public override void Dispose() {
-    Application.logMessageReceived -= Logged;
     base.Dispose();
-    Assert.True(_errors.Count == 0, string.Join("\n", _errors));
-  }
-
-  void Logged(string message, string stack, LogType type) {
-    if (type == LogType.Error || type == LogType.Exception) _errors.Add(message + "\n" + stack);
+    Assert.True(Errors.Count == 0, string.Join("\n", Errors));
   }
 
   // Builds T on a new inactive object under parent, as the scene wires it: each null [SerializeField]
@@ -160,7 +152,7 @@ public class MenuTests : GameTest {
     var levelUp = Get<UiTeamLevelUpScreen>(root, "_teamLevelUpScreen");
     RunFrames(1);
     // Start also opens the circuit map, whose states and city markers come from the scene: not built here.
-    _errors.Clear();
+    Errors.Clear();
 
     team.AddPlayer(PlayerData.Create(team, Character.RookieWR));
     team.AddExp(49);

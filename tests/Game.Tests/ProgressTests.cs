@@ -11,23 +11,6 @@ using Xunit;
 /// Team progress: saves, stage results, stamina and the launch modes that replay progress.
 /// </summary>
 public class ProgressTests : GameTest {
-  readonly List<string> _errors = new List<string>();
-
-  public ProgressTests() {
-    Application.logMessageReceived += OnLog;
-  }
-
-  public override void Dispose() {
-    Application.logMessageReceived -= OnLog;
-    base.Dispose();
-  }
-
-  void OnLog(string condition, string stackTrace, LogType type) {
-    if (type == LogType.Error || type == LogType.Exception) {
-      _errors.Add(condition);
-    }
-  }
-
   static Stage Normal(int index) {
     return StageManager.Inst.StageForIndex(DifficultyEnum.Normal, index);
   }
@@ -62,7 +45,7 @@ public class ProgressTests : GameTest {
 
     Assert.Equal("menu", Restart("_launchMode=Persisted"));
     Assert.All(Enumerable.Range(0, 4), i => Assert.True(TeamManager.Selected.HasWon(Normal(i))));
-    Assert.Empty(_errors);
+    Assert.Empty(Errors);
   }
 
   [Fact]
@@ -75,12 +58,12 @@ public class ProgressTests : GameTest {
     File.WriteAllText(SavePath("save1.dat"), string.Join(".", parts));
 
     Assert.Equal("menu", Restart("_launchMode=Persisted"));
-    Assert.Contains(_errors, e => e.StartsWith("Failed to load from " + SavePath("save1.dat")));
+    Assert.Contains(Errors, e => e.StartsWith("Failed to load from " + SavePath("save1.dat")));
     Assert.Equal(before, Json(TeamManager.Selected));
 
     File.WriteAllText(SavePath("save2.dat"), "broken");
     Assert.Equal("match", Restart("_launchMode=Persisted"));
-    Assert.Contains("All saves are invalid.  Reverting to base team", _errors);
+    Assert.Contains("All saves are invalid.  Reverting to base team", Errors);
     Assert.Equal(0, TeamManager.Selected.TotalWins);
   }
 
@@ -96,7 +79,7 @@ public class ProgressTests : GameTest {
 
     File.WriteAllText(path, "not json");
     Assert.Null(Restart("_launchMode=Persisted", "_overrideLoadPath=" + path));
-    Assert.Contains("UnityException: unable to load from " + path, _errors);
+    Assert.Contains("UnityException: unable to load from " + path, Errors);
   }
 
   [Fact]

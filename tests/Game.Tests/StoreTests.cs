@@ -6,30 +6,7 @@ using UnityEngine;
 using UnityEngine.Purchasing;
 using Xunit;
 
-/// <summary>Captures the engine log (Debug.Log*) for the life of a test.</summary>
-public abstract class LoggedGameTest : GameTest {
-  protected readonly List<string> Log = new List<string>();
-  readonly Application.LogCallback _capture;
-
-  protected LoggedGameTest() {
-    _capture = (message, stack, type) => Log.Add(message);
-    Application.logMessageReceived += _capture;
-  }
-
-  public override void Dispose() {
-    Application.logMessageReceived -= _capture;
-    base.Dispose();
-  }
-
-  // A later run of the program on the same device: quit, a fresh engine world, PlayerPrefs kept.
-  protected static string Relaunch() {
-    EngineLoop.ApplicationQuit();
-    EngineLoop.Reset();
-    return Program.Boot("_launchMode=Persisted");
-  }
-}
-
-public class StoreTests : LoggedGameTest {
+public class StoreTests : GameTest {
   public StoreTests() {
     Program.Boot("_launchMode=Persisted");
   }
@@ -81,7 +58,14 @@ public class AdTests : GameTest {
   }
 }
 
-public class AnalyticsTests : LoggedGameTest {
+public class AnalyticsTests : GameTest {
+  // A later run of the program on the same device: quit, a fresh engine world, PlayerPrefs kept.
+  static string Relaunch() {
+    EngineLoop.ApplicationQuit();
+    EngineLoop.Reset();
+    return Program.Boot("_launchMode=Persisted");
+  }
+
   const string FirstLaunch = "Flurry event: Application:First_Launch";
 
   [Fact]

@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.IO;
 using System.Runtime.CompilerServices;
 using UnityEngine;
@@ -7,9 +8,13 @@ using Xunit;
 [assembly: CollectionBehavior(DisableTestParallelization = true)]
 
 /// <summary>
-/// Every test runs on a fresh engine world and an empty data folder of its own process.
+/// Every test runs on a fresh engine world and an empty data folder of its own process, with the
+/// engine log (Debug.Log*) captured: every message in Log, errors and exceptions also in Errors.
 /// </summary>
 public abstract class GameTest : IDisposable {
+  protected readonly List<string> Log = new List<string>();
+  protected readonly List<string> Errors = new List<string>();
+
   [ModuleInitializer]
   internal static void PointDataFolderAtTemp() {
     var dir = Path.Combine(Path.GetTempPath(), "game-tests-" + Environment.ProcessId);
@@ -21,10 +26,19 @@ public abstract class GameTest : IDisposable {
     EngineLoop.Reset();
     TeamManager.DeleteSaves();
     PlayerPrefs.DeleteAll();
+    Application.logMessageReceived += Capture;
   }
 
   public virtual void Dispose() {
+    Application.logMessageReceived -= Capture;
     EngineLoop.Reset();
+  }
+
+  void Capture(string message, string stackTrace, LogType type) {
+    Log.Add(message);
+    if (type == LogType.Error || type == LogType.Exception) {
+      Errors.Add(message);
+    }
   }
 
   protected static void RunFrames(int count) {
