@@ -746,9 +746,9 @@ public class Player: MonoBehaviour
 
 					defensivePlayer._opposingTeamCollider.sharedMaterial = _lowFrictionMaterial;
 
-                    // One coin flip sets both the sideways push direction and, when no spin is
-                    // chosen, the reported SpinLeft or SpinRight evade type, so the animation matches the
-                    // push.
+                    // One coin flip sets both the sideways push direction and, when the evade is not
+                    // a Swim, the reported SpinLeft or SpinRight evade type, so the animation matches
+                    // the push.
                     var direction = UnityEngine.Random.value > 0.5f;
 
                     var evadeDir = ((Vector2)(offensivePlayer.transform.localPosition - defensivePlayer.transform.localPosition).normalized).Rotated(direction ? 90 : -90);

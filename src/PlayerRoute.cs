@@ -130,6 +130,7 @@ public class PlayerRoute : MonoBehaviour
 			});
 			_continuedDirection = addDir;
 		}
+		_onAfterTargetChange.OnNext(fieldPos);
 	}
 
 	public bool IsSelected

@@ -233,6 +233,27 @@ public class MatchTests : GameTest {
     Assert.NotEqual((Vector2)Wr.transform.position, past);
   }
 
+  [Fact]
+  public void TutorialTwoChecksTheQuarterbacksRouteChangedAfterTheHike() {
+    // The tutorial stage, launched at its second phase; it pauses the play clock, so the test hikes
+    // as a tap on the quarterback does, then changes his route as a drag does.
+    EngineLoop.Reset();
+    Assert.Equal("match", Program.Boot("_launchMode=Match", "_startupStageIndex=0", "_tutorialPhase=Second"));
+    BuildMatchScene(tutorial: true);
+    RunUntil(() => Match.Inst.PlayStage == PlayStageEnum.LinedUp);
+    RunFrames(60);
+    Assert.Equal(PlayStageEnum.LinedUp, Match.Inst.PlayStage);
+
+    Football.Inst.player.HikeBall(Qb);
+    Assert.Equal(3, CheckMark.Drawn.Count);
+    var target = (Vector2)Qb.transform.position + new Vector2(3f, 5f);
+    Qb.PlayerRoute.SetTargetPos(target);
+    Assert.Equal(6, CheckMark.Drawn.Count);
+    Assert.Equal(target, (Vector2)CheckMark.Drawn.Last().transform.position);
+    Qb.PlayerRoute.SetTargetPos(target + Vector2.up);
+    Assert.Equal(6, CheckMark.Drawn.Count);
+  }
+
   // --- Playing ---
 
   static void Snap() {
@@ -306,9 +327,10 @@ public class MatchTests : GameTest {
   /// The match scene and its prefabs as the editor wires them. Fields naming the engine's own
   /// parts (transforms, renderers, texts, cameras...) that are left out get a plain child; art is a
   /// blank placeholder. Prefabs sit under a sleeping root, as assets do, and wake when instantiated.
-  /// The HUD stays asleep: Match reaches it only to hide the intro and show the score box.
+  /// Outside a tutorial the HUD stays asleep: Match reaches it only to hide the intro and show the
+  /// score box.
   /// </summary>
-  static void BuildMatchScene() {
+  static void BuildMatchScene(bool tutorial = false) {
     var prefabs = new GameObject("Prefabs").transform;
     prefabs.gameObject.SetActive(false);
 
@@ -335,6 +357,14 @@ public class MatchTests : GameTest {
     var effects = Make<FieldEffects>(null, "textPrefab", Make<Text>(prefabs), "_damagePrefab", Make<Text>(prefabs));
     var lootFactory = Make<UiInventoryItemFactory>(null, "_inventoryItemPrefab", lootItem);
 
+    // Away first: each side's first lineup reads the other's formation, which only the defense
+    // has before its first lineup. Both are made before the HUD, whose Start reads their names.
+    var away = Make<Team>(null, "_teamEnum", TeamEnum.Away, "_playerPrefab", player);
+    var home = Make<Team>(null, "_teamEnum", TeamEnum.Home, "_playerPrefab", player);
+    foreach (var team in new[] { away, home }) {
+      Add<AiPlayDirector>(team.gameObject);
+      Set(team, "_opponent", team == home ? away : home);
+    }
     // An icon for each touchdown the A/B split may require (up to 6) and each failed drive.
     var scores = Make<StageScores>(null);
     scores.gameObject.AddComponent<RectTransform>();
@@ -342,24 +372,40 @@ public class MatchTests : GameTest {
       "_failBackgrounds", new List<Image>());
     var hud = Make<InputManager>(null);
     Add<CanvasScaler>(hud.gameObject);
-    Add<HudRoot>(hud.gameObject, "_introVsPanel", Make<IntroVsPanel>(hud.transform), "_stageScores", scores);
-    // Made before Match and the teams, so its Start lists the cameras Match's Start reads.
+    var hudRoot = Add<HudRoot>(hud.gameObject, "_introVsPanel", Make<IntroVsPanel>(hud.transform), "_stageScores", scores);
+    // Made before Match, so its Start lists the cameras Match's Start reads.
     var splitter = Make<UiScreenSplitter>(null, "_player1Camera", Make<GameCamera>(null), "_player1Hud", hud);
 
-    // Away first: each side's first lineup reads the other's formation, which only the defense
-    // has before its first lineup.
-    var away = Make<Team>(null, "_teamEnum", TeamEnum.Away, "_playerPrefab", player);
-    var home = Make<Team>(null, "_teamEnum", TeamEnum.Home, "_playerPrefab", player);
-    foreach (var team in new[] { away, home }) {
-      Add<AiPlayDirector>(team.gameObject);
-      Set(team, "_opponent", team == home ? away : home);
-    }
     var match = Make<Match>(null, "_footballTemplate", football);
     var constants = Make<MatchConstants>(null, "_timeScale", 1f, "_playClockTotal", 0.5f, "_skipIntros", true);
 
     foreach (var root in new Component[] { match, constants, field, effects, lootFactory, away, home, splitter }) {
       root.gameObject.SetActive(true);
     }
+    if (tutorial) BuildTutorialHud(prefabs, hudRoot);
+  }
+
+  /// <summary>
+  /// A tutorial wakes the HUD, with its overlays and tutorial screen; the screens it only hides
+  /// stay asleep as prefabs. Check marks are counted as they are drawn.
+  /// </summary>
+  static void BuildTutorialHud(Transform prefabs, HudRoot hudRoot) {
+    CheckMark.Drawn.Clear();
+    var infoText = Make<RectTransform>(prefabs);
+    Make<Text>(infoText);
+    var check = Make<SpriteRenderer>(prefabs);
+    check.gameObject.AddComponent<CheckMark>();
+    var overlays = Make<Overlays>(hudRoot.transform, "_rightDialogTemplate", Make<Dialog>(prefabs), "_leftDialogTemplate", Make<Dialog>(prefabs),
+      "_infoTextManager", Make<InfoTextManager>(hudRoot.transform, "_infoTextTemplate", infoText), "_checkTemplate", check);
+    Set(hudRoot, "_overlays", overlays, "_tutorialScreen", Make<TutorialScreen>(hudRoot.transform, "_hudRoot", hudRoot, "_overlays", overlays),
+      "_pausePanel", Make<HudPauseScreen>(prefabs), "_pauseButton", Make<FtButton>(prefabs), "_messageBox", Make<MessageBox>(prefabs),
+      "_nameTeamScreen", Make<UiNameTeamScreen>(prefabs), "_lootIndicator", Make<LootIndicator>(prefabs));
+    hudRoot.gameObject.SetActive(true);
+  }
+
+  class CheckMark : MonoBehaviour {
+    public static readonly List<CheckMark> Drawn = new List<CheckMark>();
+    void Awake() { Drawn.Add(this); }
   }
 
   /// <summary>

@@ -40,6 +40,7 @@ public class ProgressTests : GameTest {
     var records = saved["StageRecords"].AsJsonListOfObj();
     Assert.Equal(Enumerable.Range(0, 4).Select(i => (long)Normal(i).Id), records.Select(r => (long)r["Id"]));
     Assert.All(records, r => Assert.Equal(1L, r["S"]));
+    Assert.False((bool)saved["HasUnlockedElite"]);
     TeamManager.LoadFromDisk();
     Assert.Equal(MiniJSONV.Json.Serialize(saved), Json(TeamManager.Selected));
 
@@ -127,6 +128,8 @@ public class ProgressTests : GameTest {
     Assert.Equal(1, team.ResetsProcessed);
     Assert.Equal(60 - 12, team.Stamina);
     Assert.Equal(Product.Stamina_1, team.NextStaminaPurchaseProduct);
+    // The first circuit's final Normal round (id 14) was won on the way.
+    Assert.True(team.HasUnlockedElite);
   }
 
   [Fact]
