@@ -15,7 +15,6 @@ namespace DG.Tweening {
   // The running tweens, advanced by EngineLoop.TweenTick (after LateUpdate) and cleared on Resetting.
   public static class DOTween {
     public static Ease defaultEaseType = Ease.OutQuad;
-    public static bool defaultAutoKill = true;
     static readonly List<Tween> active = new List<Tween>();
     static bool hooked;
 
@@ -55,7 +54,7 @@ namespace DG.Tweening {
       int n = 0;
       foreach (var t in active.ToArray()) {
         if (t.killed || t.parent != null) continue;
-        if (targetOrId != null && !Equals(t.target, targetOrId) && !Equals(t.id, targetOrId)) continue;
+        if (targetOrId != null && !Equals(t.target, targetOrId)) continue;
         a(t);
         n++;
       }
@@ -63,50 +62,31 @@ namespace DG.Tweening {
     }
 
     public static int Kill(object targetOrId, bool complete = false) { return Each(targetOrId, t => t.Kill(complete)); }
-    public static int KillAll(bool complete = false) { return Each(null, t => t.Kill(complete)); }
     public static int Complete(object targetOrId, bool withCallbacks = false) { return Each(targetOrId, t => t.Complete(withCallbacks)); }
-    public static int CompleteAll(bool withCallbacks = false) { return Each(null, t => t.Complete(withCallbacks)); }
 
     public static Sequence Sequence() { return Add(new Sequence()); }
 
     internal static Tweener F(UnityEngine.Object o, DOGetter<float> g, DOSetter<float> s, float end, float dur) {
-      return Add(new ValueTweener<float>(o, g, s, end, dur, (a, b, t) => a + (b - a) * t, (a, b) => a + b));
+      return Add(new ValueTweener<float>(o, g, s, end, dur, (a, b, t) => a + (b - a) * t));
     }
     internal static Tweener V2(UnityEngine.Object o, DOGetter<Vector2> g, DOSetter<Vector2> s, Vector2 end, float dur) {
-      return Add(new ValueTweener<Vector2>(o, g, s, end, dur, (a, b, t) => a + (b - a) * t, (a, b) => a + b));
+      return Add(new ValueTweener<Vector2>(o, g, s, end, dur, (a, b, t) => a + (b - a) * t));
     }
     internal static Tweener V3(UnityEngine.Object o, DOGetter<Vector3> g, DOSetter<Vector3> s, Vector3 end, float dur) {
-      return Add(new ValueTweener<Vector3>(o, g, s, end, dur, (a, b, t) => a + (b - a) * t, (a, b) => a + b));
+      return Add(new ValueTweener<Vector3>(o, g, s, end, dur, (a, b, t) => a + (b - a) * t));
     }
     internal static Tweener C(UnityEngine.Object o, DOGetter<Color> g, DOSetter<Color> s, Color end, float dur) {
-      return Add(new ValueTweener<Color>(o, g, s, end, dur, (a, b, t) => a + (b - a) * t, (a, b) => a + b));
+      return Add(new ValueTweener<Color>(o, g, s, end, dur, (a, b, t) => a + (b - a) * t));
     }
 
     public static Tweener To(DOGetter<float> getter, DOSetter<float> setter, float endValue, float duration) {
       return F(null, getter, setter, endValue, duration);
-    }
-    public static Tweener To(DOGetter<int> getter, DOSetter<int> setter, int endValue, float duration) {
-      return Add(new ValueTweener<int>(null, getter, setter, endValue, duration,
-        (a, b, t) => (int)Math.Round(a + (b - a) * (double)t), (a, b) => a + b));
-    }
-    public static Tweener To(DOGetter<Vector2> getter, DOSetter<Vector2> setter, Vector2 endValue, float duration) {
-      return V2(null, getter, setter, endValue, duration);
-    }
-    public static Tweener To(DOGetter<Vector3> getter, DOSetter<Vector3> setter, Vector3 endValue, float duration) {
-      return V3(null, getter, setter, endValue, duration);
-    }
-    public static Tweener To(DOGetter<Color> getter, DOSetter<Color> setter, Color endValue, float duration) {
-      return C(null, getter, setter, endValue, duration);
     }
   }
 
   public static class TweenSettingsExtensions {
     public static T SetDelay<T>(this T t, float delay) where T : Tween { if (t != null) t.delay = Math.Max(0, delay); return t; }
     public static T SetEase<T>(this T t, Ease ease) where T : Tween { if (t != null) t.ease = ease; return t; }
-    public static T SetEase<T>(this T t, Ease ease, float overshoot) where T : Tween {
-      if (t != null) { t.ease = ease; t.amplitude = overshoot; }
-      return t;
-    }
     public static T SetEase<T>(this T t, Ease ease, float amplitude, float period) where T : Tween {
       if (t != null) { t.ease = ease; t.amplitude = amplitude; t.period = period; }
       return t;
@@ -116,34 +96,20 @@ namespace DG.Tweening {
       if (t != null) { t.loops = loops; t.loopType = loopType; }
       return t;
     }
-    public static T SetRelative<T>(this T t, bool isRelative = true) where T : Tween { if (t != null) t.relative = isRelative; return t; }
-    public static T SetId<T>(this T t, object id) where T : Tween { if (t != null) t.id = id; return t; }
     public static T SetTarget<T>(this T t, object target) where T : Tween { if (t != null) t.target = target; return t; }
-    public static T SetAutoKill<T>(this T t, bool autoKillOnCompletion = true) where T : Tween { if (t != null) t.autoKill = autoKillOnCompletion; return t; }
     public static T SetUpdate<T>(this T t, bool isIndependentUpdate) where T : Tween { if (t != null) t.unscaled = isIndependentUpdate; return t; }
-    public static T SetUpdate<T>(this T t, UpdateType updateType, bool isIndependentUpdate = false) where T : Tween {
-      if (t != null) t.unscaled = isIndependentUpdate;
-      return t;
-    }
     public static T From<T>(this T t) where T : Tweener { if (t != null && !t.started) t.DoFrom(); return t; }
     public static T OnStart<T>(this T t, TweenCallback action) where T : Tween { if (t != null) t.onStart = action; return t; }
-    public static T OnPlay<T>(this T t, TweenCallback action) where T : Tween { if (t != null) t.onPlay = action; return t; }
-    public static T OnUpdate<T>(this T t, TweenCallback action) where T : Tween { if (t != null) t.onUpdate = action; return t; }
-    public static T OnStepComplete<T>(this T t, TweenCallback action) where T : Tween { if (t != null) t.onStepComplete = action; return t; }
     public static T OnComplete<T>(this T t, TweenCallback action) where T : Tween { if (t != null) t.onComplete = action; return t; }
     public static T OnKill<T>(this T t, TweenCallback action) where T : Tween { if (t != null) t.onKill = action; return t; }
   }
 
-  // Kill, Complete, Restart, IsActive... are members of Tween; these keep the receiver's type.
+  // Kill, Complete, IsActive are members of Tween; these keep the receiver's type.
   public static class TweenExtensions {
     public static T Play<T>(this T t) where T : Tween {
-      if (t != null && !t.killed && !t.playing && !t.complete) {
-        t.playing = true;
-        if (t.started && t.onPlay != null) t.onPlay();
-      }
+      if (t != null && !t.killed && !t.playing && !t.complete) t.playing = true;
       return t;
     }
-    public static T Pause<T>(this T t) where T : Tween { if (t != null) t.playing = false; return t; }
   }
 
   // The easing curves (t from 0 to 1); amplitude is the overshoot for Back, period is in seconds.

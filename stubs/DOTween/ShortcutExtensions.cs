@@ -24,9 +24,6 @@ namespace DG.Tweening {
     public static Tweener DOMove(this Transform t, Vector3 endValue, float duration, bool snapping = false) {
       return DOTween.V3(t, () => t.position, v => t.position = v, endValue, duration);
     }
-    public static Tweener DOMoveX(this Transform t, float endValue, float duration, bool snapping = false) {
-      return Axis(t, () => t.position, v => t.position = v, 0, endValue, duration);
-    }
     public static Tweener DOMoveY(this Transform t, float endValue, float duration, bool snapping = false) {
       return Axis(t, () => t.position, v => t.position = v, 1, endValue, duration);
     }
@@ -47,9 +44,6 @@ namespace DG.Tweening {
     }
     public static Tweener DOScale(this Transform t, float endValue, float duration) {
       return t.DOScale(new Vector3(endValue, endValue, endValue), duration);
-    }
-    public static Tweener DOScaleX(this Transform t, float endValue, float duration) {
-      return Axis(t, () => t.localScale, v => t.localScale = v, 0, endValue, duration);
     }
     public static Tweener DOScaleY(this Transform t, float endValue, float duration) {
       return Axis(t, () => t.localScale, v => t.localScale = v, 1, endValue, duration);

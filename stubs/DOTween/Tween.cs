@@ -16,7 +16,6 @@ namespace DG.DeExtensions {
 namespace DG.Tweening {
   public delegate void TweenCallback();
   public enum LoopType { Restart, Yoyo, Incremental }
-  public enum UpdateType { Normal, Late, Fixed, Manual }
   public enum RotateMode { Fast, FastBeyond360, WorldAxisAdd, LocalAxisAdd }
 
   public abstract class Tween {
@@ -24,12 +23,11 @@ namespace DG.Tweening {
     internal int loops = 1, loop;
     internal LoopType loopType;
     internal Ease ease = DOTween.defaultEaseType;
-    internal bool relative, autoKill = DOTween.defaultAutoKill, unscaled, playing = true, started, complete, killed;
-    internal object id;
+    internal bool unscaled, playing = true, started, complete, killed;
     public object target { get; internal set; }
     internal Sequence parent;
     internal double position;
-    internal TweenCallback onStart, onPlay, onUpdate, onStepComplete, onComplete, onKill;
+    internal TweenCallback onStart, onComplete, onKill;
 
     internal abstract double LoopDuration { get; }
     internal abstract void Startup();
@@ -58,7 +56,7 @@ namespace DG.Tweening {
       if (!started) {
         started = true;
         Startup();
-        if (cb) { if (onStart != null) onStart(); if (onPlay != null) onPlay(); }
+        if (cb && onStart != null) onStart();
         if (killed) return;
       }
       bool end = pos >= full;
@@ -73,11 +71,9 @@ namespace DG.Tweening {
       loop = l;
       Apply(loopType == LoopType.Yoyo && l % 2 == 1 ? 1 - frac : frac, l, prev, inner);
       if (killed) return;
-      if (cb && onUpdate != null) onUpdate();
-      if (cb && l > prev && !end && onStepComplete != null) onStepComplete();
       if (end && !complete) {
         complete = true;
-        if (cb) { if (onStepComplete != null) onStepComplete(); if (!killed && onComplete != null) onComplete(); }
+        if (cb && onComplete != null) onComplete();
       } else if (!end) complete = false;
     }
 
@@ -87,7 +83,7 @@ namespace DG.Tweening {
     }
 
     void Finish() {
-      if (complete && !killed && parent == null) { playing = false; if (autoKill) Kill(); }
+      if (complete && !killed && parent == null) { playing = false; Kill(); }
     }
 
     internal void Rewind(bool play) {
@@ -114,22 +110,7 @@ namespace DG.Tweening {
       Finish();
     }
 
-    public void Restart(bool includeDelay = true) {
-      Rewind(true);
-      if (!includeDelay) position = delay;
-    }
-
-    public void Rewind() { Rewind(false); }
     public bool IsActive() { return !killed; }
-    public bool IsPlaying() { return !killed && playing; }
-    public bool IsComplete() { return !killed && complete; }
-    public float Duration(bool includeLoops = true) {
-      return (float)(includeLoops ? (Loops < 0 ? double.PositiveInfinity : LoopDuration * Loops) : LoopDuration);
-    }
-    public float Elapsed(bool includeLoops = true) {
-      double e = Math.Max(0, position - delay);
-      return (float)(includeLoops || LoopDuration <= 0 ? e : e - loop * LoopDuration);
-    }
   }
 
   public abstract class Tweener : Tween {
@@ -141,17 +122,16 @@ namespace DG.Tweening {
     readonly DOGetter<T> get;
     readonly DOSetter<T> set;
     readonly Func<T, T, float, T> lerp;
-    readonly Func<T, T, T> add;
     readonly UnityEngine.Object owner;
     readonly float dur;
     T start, end;
     bool fromDone;
 
     internal ValueTweener(UnityEngine.Object owner, DOGetter<T> get, DOSetter<T> set, T end, float dur,
-        Func<T, T, float, T> lerp, Func<T, T, T> add) {
+        Func<T, T, float, T> lerp) {
       this.owner = owner; target = owner;
       this.get = get; this.set = set; this.end = end; this.dur = Math.Max(0, dur);
-      this.lerp = lerp; this.add = add;
+      this.lerp = lerp;
     }
 
     internal override double LoopDuration { get { return dur; } }
@@ -160,12 +140,11 @@ namespace DG.Tweening {
     internal override void Startup() {
       if (fromDone) return;
       start = get();
-      if (relative) end = add(start, end);
     }
 
     internal override void DoFrom() {
       T cur = get();
-      start = relative ? add(cur, end) : end;
+      start = end;
       end = cur;
       fromDone = true;
       Set(start);

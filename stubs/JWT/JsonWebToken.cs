@@ -19,7 +19,7 @@ namespace JWT {
   public static class JsonWebToken {
     const string Header = "{\"typ\":\"JWT\",\"alg\":\"HS256\"}";
 
-    public static IJsonSerializer JsonSerializer = new DefaultJsonSerializer();
+    public static IJsonSerializer JsonSerializer;
 
     public static string Encode(object payload, string key, JwtHashAlgorithm algorithm) {
       var signed = Base64Url.EncodeToString(Encoding.UTF8.GetBytes(Header)) + "." +
@@ -42,11 +42,6 @@ namespace JWT {
 
     static byte[] Sign(string key, string text) {
       using (var hmac = new HMACSHA256(Encoding.UTF8.GetBytes(key))) return hmac.ComputeHash(Encoding.UTF8.GetBytes(text));
-    }
-
-    class DefaultJsonSerializer : IJsonSerializer {
-      public string Serialize(object obj) { return MiniJSONV.Json.Serialize(obj); }
-      public T Deserialize<T>(string json) { return (T)MiniJSONV.Json.Deserialize(json); }
     }
   }
 }

@@ -31,8 +31,6 @@ namespace UnityEngine.Purchasing {
   public interface IStoreController {
     ProductCollection products { get; }
     void InitiatePurchase(Product product, string payload = "");
-    void InitiatePurchase(string productId, string payload = "");
-    void ConfirmPendingPurchase(Product product);
   }
 
   public class PurchaseEventArgs {
@@ -76,13 +74,11 @@ namespace UnityEngine.Purchasing {
     public bool availableToPurchase { get; internal set; }
     public string receipt { get; internal set; }
     public string transactionID { get; internal set; }
-    public bool hasReceipt { get { return !string.IsNullOrEmpty(receipt); } }
   }
 
   public class ProductCollection {
     internal ProductCollection(Product[] all) { this.all = all; }
     public Product[] all { get; private set; }
-    public Product WithID(string id) { return all.FirstOrDefault(p => p.definition.id == id); }
   }
 
   public class IDs : IEnumerable<KeyValuePair<string, string>> {
@@ -159,8 +155,6 @@ namespace UnityEngine.Purchasing {
 
       public ProductCollection products { get; private set; }
 
-      public void InitiatePurchase(string productId, string payload = "") { InitiatePurchase(products.WithID(productId), payload); }
-
       public void InitiatePurchase(Product product, string payload = "") {
         if (product == null) {
           Debug.LogError("InitiatePurchase: unknown product");
@@ -178,8 +172,6 @@ namespace UnityEngine.Purchasing {
           _listener.ProcessPurchase(new PurchaseEventArgs(product));
         });
       }
-
-      public void ConfirmPendingPurchase(Product product) { }
     }
   }
 }

@@ -1,4 +1,5 @@
-// Keeps System.Reactive off threads and timers: its concurrency layer is replaced, at load, by one that starts none.
+// Stand-in for Unity's single main thread under UniRx: System.Reactive's concurrency layer is replaced, at load,
+// by one that starts no threads and no timers.
 using System;
 using System.Reactive.Concurrency;
 using System.Reactive.Disposables;

@@ -13,7 +13,6 @@ namespace UniRx
     public static IObservable<Unit> ReturnUnit() { return Rx.Return(Unit.Default); }
     public static IObservable<T> Empty<T>() { return Rx.Empty<T>(); }
     public static IObservable<T> Amb<T>(params IObservable<T>[] sources) { return Rx.Amb(sources); }
-    public static IObservable<T> Merge<T>(params IObservable<T>[] sources) { return Rx.Merge(sources); }
     public static IObservable<T> Merge<T>(this IEnumerable<IObservable<T>> sources) { return Rx.Merge(sources); }
 
     public static IObservable<T> Merge<T>(this IObservable<T> first, params IObservable<T>[] seconds)
@@ -56,7 +55,6 @@ namespace UniRx
     public static IObservable<T> Do<T>(this IObservable<T> source, Action<T> onNext) { return Rx.Do(source, onNext); }
     public static IObservable<T> Take<T>(this IObservable<T> source, int count) { return Rx.Take(source, count); }
     public static IObservable<T> Skip<T>(this IObservable<T> source, int count) { return Rx.Skip(source, count); }
-    public static IObservable<T> First<T>(this IObservable<T> source) { return Rx.FirstAsync(source); }
     public static IObservable<T> First<T>(this IObservable<T> source, Func<T, bool> predicate) { return Rx.FirstAsync(source, predicate); }
     public static IObservable<T> StartWith<T>(this IObservable<T> source, T value) { return Rx.StartWith(source, new[] { value }); }
     public static IObservable<T> DistinctUntilChanged<T>(this IObservable<T> source) { return Rx.DistinctUntilChanged(source); }

@@ -5,10 +5,7 @@ using UnityEngine;
 
 namespace UniRx
 {
-  public interface IScheduler
-  {
-    DateTimeOffset Now { get; }
-  }
+  public interface IScheduler { }
 
   public static class Scheduler
   {

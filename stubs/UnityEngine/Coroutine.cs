@@ -15,7 +15,6 @@ namespace UnityEngine {
 
   public class AsyncOperation : YieldInstruction {
     public bool isDone { get; internal set; }
-    public float progress { get { return isDone ? 1f : 0f; } }
   }
 
   // Runs after Update each frame; WaitForEndOfFrame resumes after LateUpdate; yielded routines run nested.

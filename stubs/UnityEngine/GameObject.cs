@@ -10,7 +10,6 @@ namespace UnityEngine {
     bool active = true;
     Transform t;
 
-    public GameObject() : this("New Game Object") { }
     public GameObject(string name, params Type[] components) {
       this.name = name;
       t = new Transform();

@@ -30,7 +30,6 @@ namespace UnityEngine {
       return an || bn ? an && bn : ReferenceEquals(a, b);
     }
     public static bool operator !=(Object a, Object b) { return !(a == b); }
-    public static implicit operator bool(Object o) { return o != null; }
 
     public static void Destroy(Object obj) { if ((object)obj != null) EngineLoop.Queue(obj); }
     public static void Destroy(Object obj, float t) { if ((object)obj != null) EngineLoop.QueueAfter(obj, t); }
@@ -45,47 +44,19 @@ namespace UnityEngine {
       root.gameObject.dontDestroy = true;
     }
 
-    public static T FindObjectOfType<T>() where T : Object {
-      var all = FindObjectsOfType<T>();
-      return all.Length > 0 ? all[0] : null;
-    }
-
-    public static T[] FindObjectsOfType<T>() where T : Object {
-      var list = new List<T>();
-      foreach (var g in EngineLoop.Objects.ToArray()) {
-        if (!g.activeInHierarchy) continue;
-        if (g is T) list.Add((T)(Object)g);
-        foreach (var c in g.components) if (c is T) list.Add((T)(Object)c);
-      }
-      return list.ToArray();
-    }
-
-    public static Object Instantiate(Object original) { return Clone(original, null, false, false, default(Vector3), default(Quaternion)); }
-    public static T Instantiate<T>(T original) where T : Object { return (T)Clone(original, null, false, false, default(Vector3), default(Quaternion)); }
-    public static T Instantiate<T>(T original, Transform parent) where T : Object { return (T)Clone(original, parent, false, false, default(Vector3), default(Quaternion)); }
-    public static T Instantiate<T>(T original, Transform parent, bool worldPositionStays) where T : Object { return (T)Clone(original, parent, worldPositionStays, false, default(Vector3), default(Quaternion)); }
-    public static T Instantiate<T>(T original, Vector3 position, Quaternion rotation) where T : Object { return (T)Clone(original, null, false, true, position, rotation); }
-    public static T Instantiate<T>(T original, Vector3 position, Quaternion rotation, Transform parent) where T : Object { return (T)Clone(original, parent, false, true, position, rotation); }
+    public static T Instantiate<T>(T original) where T : Object { return (T)Clone(original); }
 
     // Clones the hierarchy with serialized field values, remaps references inside it, then wakes the clone.
-    static Object Clone(Object original, Transform parent, bool worldStays, bool placed, Vector3 position, Quaternion rotation) {
+    static Object Clone(Object original) {
       if (original == null) throw new ArgumentException("The Object you want to instantiate is null.");
       var source = original is Component ? ((Component)original).gameObject : original as GameObject;
-      if (source == null) {
-        var copy = (Object)original.MemberwiseClone();
-        copy.id = ++lastId;
-        copy.objectName = original.objectName + "(Clone)";
-        return copy;
-      }
       var map = new Dictionary<object, object>(ReferenceEqualityComparer.Instance);
       var pairs = new List<KeyValuePair<Component, Component>>();
       var root = CloneTree(source, map, pairs);
       root.objectName = source.objectName + "(Clone)";
       foreach (var p in pairs) CopyFields(p.Key, p.Value, map);
       var t = root.transform;
-      if ((object)parent != null) t.AttachTo(parent);
-      if (placed) { t.position = position; t.rotation = rotation; }
-      else if ((object)parent == null || worldStays) { t.position = source.transform.position; t.rotation = source.transform.rotation; }
+      t.position = source.transform.position; t.rotation = source.transform.rotation;
       EngineLoop.Refresh(root);
       return (Object)map[original];
     }

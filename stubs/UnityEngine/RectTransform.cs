@@ -1,7 +1,7 @@
-// Stand-in for UnityEngine's RectTransform: anchors, pivot, size and the rect they give (the engine is not rebuilt; see README).
+// Stand-in for UnityEngine's RectTransform: anchors, size and the rect they give about a centred pivot (the engine is not rebuilt; see README).
 namespace UnityEngine {
   public sealed class RectTransform : Transform {
-    Vector2 min = new Vector2(0.5f, 0.5f), max = new Vector2(0.5f, 0.5f), pivotV = new Vector2(0.5f, 0.5f);
+    Vector2 min = new Vector2(0.5f, 0.5f), max = new Vector2(0.5f, 0.5f);
     Vector2 size = new Vector2(100, 100), anchored;
     float z;
 
@@ -11,7 +11,6 @@ namespace UnityEngine {
     public Vector2 sizeDelta { get { return size; } set { size = value; } }
     public Vector2 anchorMin { get { return min; } set { min = value; } }
     public Vector2 anchorMax { get { return max; } set { max = value; } }
-    public Vector2 pivot { get { return pivotV; } set { pivotV = value; } }
 
     // The anchored position is the pivot's offset from the anchor point in the parent's rect.
     public override Vector3 localPosition {
@@ -23,7 +22,7 @@ namespace UnityEngine {
       get {
         var p = ParentRect();
         float w = p.width * (max.x - min.x) + size.x, h = p.height * (max.y - min.y) + size.y;
-        return new Rect(-pivotV.x * w, -pivotV.y * h, w, h);
+        return new Rect(-0.5f * w, -0.5f * h, w, h);
       }
     }
 
@@ -34,7 +33,7 @@ namespace UnityEngine {
 
     Vector2 AnchorPoint() {
       var p = ParentRect();
-      return new Vector2(p.x + p.width * (min.x + (max.x - min.x) * pivotV.x), p.y + p.height * (min.y + (max.y - min.y) * pivotV.y));
+      return new Vector2(p.x + p.width * (min.x + (max.x - min.x) * 0.5f), p.y + p.height * (min.y + (max.y - min.y) * 0.5f));
     }
 
     internal override void CopyTo(Transform t) {
@@ -42,7 +41,6 @@ namespace UnityEngine {
       var r = (RectTransform)t;
       r.min = min;
       r.max = max;
-      r.pivotV = pivotV;
       r.size = size;
       r.anchored = anchored;
       r.z = z;

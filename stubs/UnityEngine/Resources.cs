@@ -7,7 +7,6 @@ namespace UnityEngine {
   public class TextAsset : Object {
     readonly byte[] data;
     internal TextAsset(byte[] data) { this.data = data; }
-    public byte[] bytes { get { return data; } }
     public string text { get { return new UTF8Encoding(false).GetString(data).TrimStart('\uFEFF'); } }
   }
 
@@ -26,7 +25,5 @@ namespace UnityEngine {
       }
       return null;
     }
-
-    public static T Load<T>(string path) where T : Object { return Load(path) as T; }
   }
 }

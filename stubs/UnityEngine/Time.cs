@@ -6,12 +6,9 @@ namespace UnityEngine {
     public static float timeScale { get; set; } = 1f;
     public static float deltaTime { get { return Frame * timeScale; } }
     public static float unscaledDeltaTime { get { return Frame; } }
-    public static float fixedDeltaTime { get { return Frame; } }
     public static float time { get; private set; }
     public static float unscaledTime { get; private set; }
-    public static float realtimeSinceStartup { get { return unscaledTime; } }
     public static float timeSinceLevelLoad { get; private set; }
-    public static int frameCount { get { return EngineLoop.FrameCount; } }
 
     internal static void Advance() {
       time += deltaTime;

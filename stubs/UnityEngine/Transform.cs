@@ -38,7 +38,6 @@ namespace UnityEngine {
     public Vector3 eulerAngles { get { return rotation.eulerAngles; } set { rotation = Quaternion.Euler(value); } }
     public Vector3 localEulerAngles { get { return lr.eulerAngles; } set { lr = Quaternion.Euler(value); } }
     public Vector3 up { get { return rotation * new Vector3(0, 1, 0); } }
-    public Vector3 right { get { return rotation * new Vector3(1, 0, 0); } }
     public Vector3 forward {
       get { return rotation * new Vector3(0, 0, 1); }
       set { rotation = Quaternion.FromToRotation(new Vector3(0, 0, 1), value); }
@@ -86,16 +85,6 @@ namespace UnityEngine {
     }
 
     public Transform FindChild(string path) { return Find(path); }
-
-    public int GetSiblingIndex() { return (object)parentT == null ? 0 : parentT.children.IndexOf(this); }
-    public void SetAsFirstSibling() { SetSiblingIndex(0); }
-    public void SetAsLastSibling() { SetSiblingIndex(int.MaxValue); }
-    public void SetSiblingIndex(int index) {
-      if ((object)parentT == null) return;
-      var list = parentT.children;
-      list.Remove(this);
-      list.Insert(System.Math.Max(0, System.Math.Min(index, list.Count)), this);
-    }
 
     // Moves this transform under p keeping its local values (no messages).
     internal void AttachTo(Transform p) {

@@ -1,46 +1,10 @@
-// Stand-in for Unity.Linq (LINQ to GameObject: hierarchy queries, AddWithComponent, Destroy; not rebuilt, see README).
-using System.Collections.Generic;
+// Stand-in for Unity.Linq (LINQ to GameObject: AddWithComponent, Destroy; not rebuilt, see README).
 using UnityEngine;
 
 namespace Unity.Linq {
   public enum TransformCloneType { KeepOriginal, FollowParent, Origin, DoNothing }
 
   public static class GameObjectExtensions {
-    public static IEnumerable<GameObject> Children(this GameObject origin) {
-      var t = origin.transform;
-      var list = new List<GameObject>();
-      for (int i = 0; i < t.childCount; i++) list.Add(t.GetChild(i).gameObject);
-      return list;
-    }
-
-    public static IEnumerable<GameObject> ChildrenAndSelf(this GameObject origin) {
-      yield return origin;
-      foreach (var c in origin.Children()) yield return c;
-    }
-
-    public static IEnumerable<GameObject> Descendants(this GameObject origin) {
-      foreach (var c in origin.Children()) {
-        yield return c;
-        foreach (var d in c.Descendants()) yield return d;
-      }
-    }
-
-    public static IEnumerable<GameObject> DescendantsAndSelf(this GameObject origin) {
-      yield return origin;
-      foreach (var d in origin.Descendants()) yield return d;
-    }
-
-    public static IEnumerable<GameObject> Ancestors(this GameObject origin) {
-      for (var p = origin.transform.parent; p != null; p = p.parent) yield return p.gameObject;
-    }
-
-    public static IEnumerable<T> OfComponent<T>(this IEnumerable<GameObject> source) where T : Component {
-      foreach (var g in source) {
-        var c = g.GetComponent<T>();
-        if (c != null) yield return c;
-      }
-    }
-
     // Clones childOriginal under parent and places it as cloneType says (a RectTransform keeps its copied
     // anchored position); returns the clone's component.
     public static T AddWithComponent<T>(this GameObject parent, T childOriginal,
@@ -66,10 +30,6 @@ namespace Unity.Linq {
       if (self == null) return;
       if (detachParent) self.transform.SetParent(null);
       if (useDestroyImmediate) Object.DestroyImmediate(self); else Object.Destroy(self);
-    }
-
-    public static void Destroy(this IEnumerable<GameObject> source, bool useDestroyImmediate = false, bool detachParent = false) {
-      foreach (var g in new List<GameObject>(source)) g.Destroy(useDestroyImmediate, detachParent);
     }
   }
 }

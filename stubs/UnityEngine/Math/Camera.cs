@@ -42,9 +42,6 @@ namespace UnityEngine
       get { return new Rect(rect.x * Screen.width, rect.y * Screen.height, rect.width * Screen.width, rect.height * Screen.height); }
     }
 
-    public int pixelWidth { get { return (int)Math.Round(pixelRect.width); } }
-    public int pixelHeight { get { return (int)Math.Round(pixelRect.height); } }
-
     public float aspect
     {
       get { return _aspect ?? (pixelRect.height > 0f ? pixelRect.width / pixelRect.height : 1f); }

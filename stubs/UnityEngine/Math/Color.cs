@@ -9,7 +9,6 @@ namespace UnityEngine
     public float r, g, b, a;
 
     public Color(float r, float g, float b, float a) { this.r = r; this.g = g; this.b = b; this.a = a; }
-    public Color(float r, float g, float b) : this(r, g, b, 1f) { }
 
     public static Color white { get { return new Color(1f, 1f, 1f, 1f); } }
     public static Color black { get { return new Color(0f, 0f, 0f, 1f); } }
@@ -33,12 +32,6 @@ namespace UnityEngine
     public static Color operator *(Color x, Color y) { return new Color(x.r * y.r, x.g * y.g, x.b * y.b, x.a * y.a); }
     public static Color operator *(Color c, float f) { return new Color(c.r * f, c.g * f, c.b * f, c.a * f); }
     public static Color operator *(float f, Color c) { return c * f; }
-    public static bool operator ==(Color x, Color y)
-    {
-      Color d = x - y;
-      return d.r * d.r + d.g * d.g + d.b * d.b + d.a * d.a < 9.99999944E-11f;
-    }
-    public static bool operator !=(Color x, Color y) { return !(x == y); }
 
     public bool Equals(Color o) { return r.Equals(o.r) && g.Equals(o.g) && b.Equals(o.b) && a.Equals(o.a); }
     public override bool Equals(object o) { return o is Color && Equals((Color)o); }

@@ -1,4 +1,4 @@
-// Stand-in for UnityEngine's Input: no device; tests call SetTouches/SetMouse (a press or release shows for one frame; see README).
+// Stand-in for UnityEngine's Input: there is no input device, so no touches, no mouse and no input (see README).
 
 namespace UnityEngine
 {
@@ -13,35 +13,14 @@ namespace UnityEngine
 
   public static class Input
   {
-    static Touch[] _touches = new Touch[0];
-    static bool _held, _pressed, _released;
+    public static int touchCount { get { return 0; } }
+    public static Touch GetTouch(int index) { throw new System.IndexOutOfRangeException(); }
 
-    static Input()
-    {
-      EngineLoop.Resetting += () => { _touches = new Touch[0]; mousePresent = false; mousePosition = Vector3.zero; _held = _pressed = _released = false; };
-      EngineLoop.RxTick += () => { _pressed = _released = false; };
-    }
+    public static bool mousePresent { get { return false; } }
+    public static Vector3 mousePosition { get { return Vector3.zero; } }
 
-    public static int touchCount { get { return _touches.Length; } }
-    public static Touch[] touches { get { return (Touch[])_touches.Clone(); } }
-    public static Touch GetTouch(int index) { return _touches[index]; }
-
-    public static bool mousePresent { get; private set; }
-    public static Vector3 mousePosition { get; private set; }
-
-    public static bool GetMouseButton(int button) { return button == 0 && _held; }
-    public static bool GetMouseButtonDown(int button) { return button == 0 && _pressed; }
-    public static bool GetMouseButtonUp(int button) { return button == 0 && _released; }
-
-    public static void SetTouches(params Touch[] touches) { _touches = touches ?? new Touch[0]; }
-
-    public static void SetMouse(Vector3 pos, bool down)
-    {
-      mousePresent = true;
-      mousePosition = pos;
-      if (down && !_held) _pressed = true;
-      if (!down && _held) _released = true;
-      _held = down;
-    }
+    public static bool GetMouseButton(int button) { return false; }
+    public static bool GetMouseButtonDown(int button) { return false; }
+    public static bool GetMouseButtonUp(int button) { return false; }
   }
 }

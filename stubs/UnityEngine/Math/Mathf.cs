@@ -18,7 +18,6 @@ namespace UnityEngine
     public static float Sqrt(float f) { return (float)Math.Sqrt(f); }
     public static float Pow(float f, float p) { return (float)Math.Pow(f, p); }
     public static float Abs(float f) { return Math.Abs(f); }
-    public static int Abs(int i) { return Math.Abs(i); }
     public static float Min(float a, float b) { return a < b ? a : b; }
     public static int Min(int a, int b) { return a < b ? a : b; }
     public static float Max(float a, float b) { return a > b ? a : b; }
@@ -31,7 +30,6 @@ namespace UnityEngine
     public static int RoundToInt(float f) { return (int)Math.Round(f); }
 
     public static float Clamp(float value, float min, float max) { return value < min ? min : value > max ? max : value; }
-    public static int Clamp(int value, int min, int max) { return value < min ? min : value > max ? max : value; }
     public static float Clamp01(float value) { return Clamp(value, 0f, 1f); }
 
     public static float LerpUnclamped(float a, float b, float t) { return a + (b - a) * t; }

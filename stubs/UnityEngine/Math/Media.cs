@@ -7,15 +7,9 @@ namespace UnityEngine
   {
     readonly Dictionary<string, object> _parameters = new Dictionary<string, object>();
 
-    public float speed { get; set; } = 1f;
-
     public void Play(string stateName, int layer = -1, float normalizedTime = float.NegativeInfinity) { }
-    public void SetTrigger(string name) { _parameters[name] = true; }
     public void SetBool(string name, bool value) { _parameters[name] = value; }
     public void SetFloat(string name, float value) { _parameters[name] = value; }
-    public void SetInteger(string name, int value) { _parameters[name] = value; }
-    public bool GetBool(string name) { object v; return _parameters.TryGetValue(name, out v) && v is bool && (bool)v; }
-    public float GetFloat(string name) { object v; return _parameters.TryGetValue(name, out v) && v is float ? (float)v : 0f; }
   }
 
   public class Animation : Behaviour
@@ -35,10 +29,8 @@ namespace UnityEngine
 
   public class AudioSource : Behaviour
   {
-    public AudioClip clip { get; set; }
     public float volume { get; set; } = 1f;
     public float pitch { get; set; } = 1f;
-    public bool loop { get; set; }
     public float time { get; set; }
     public bool isPlaying { get; private set; }
 
@@ -62,7 +54,5 @@ namespace UnityEngine
     public bool isPlaying { get; private set; }
 
     public void Play() { isPlaying = true; }
-    public void Stop() { isPlaying = false; }
-    public void Emit(int count) { }
   }
 }

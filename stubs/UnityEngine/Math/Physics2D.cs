@@ -13,12 +13,10 @@ namespace UnityEngine
   public class Collider2D : Behaviour
   {
     public PhysicsMaterial2D sharedMaterial { get; set; }
-    public Vector2 offset { get; set; }
   }
 
   public class CircleCollider2D : Collider2D
   {
-    public float radius { get; set; } = 0.5f;
   }
 
   public class Collision2D
@@ -35,8 +33,6 @@ namespace UnityEngine
   {
     static readonly List<Rigidbody2D> Bodies = new List<Rigidbody2D>();
     Vector2 _force;
-    bool _hasMove;
-    Vector2 _movePosition;
 
     static Rigidbody2D()
     {
@@ -51,7 +47,6 @@ namespace UnityEngine
     public float mass { get; set; } = 1f;
     public float drag { get; set; }
     public float angularDrag { get; set; } = 0.05f;
-    public float gravityScale { get; set; } = 1f;
     public bool isKinematic { get; set; }
 
     public Vector2 position
@@ -77,8 +72,6 @@ namespace UnityEngine
       else _force += force;
     }
 
-    public void MovePosition(Vector2 target) { _hasMove = true; _movePosition = target; }
-
     static void StepAll()
     {
       float dt = Time.deltaTime;
@@ -97,8 +90,7 @@ namespace UnityEngine
         angularVelocity *= 1f / (1f + dt * angularDrag);
       }
       _force = Vector2.zero;
-      if (_hasMove) { _hasMove = false; position = _movePosition; }
-      else if (velocity.x != 0f || velocity.y != 0f) position += velocity * dt;
+      if (velocity.x != 0f || velocity.y != 0f) position += velocity * dt;
       if (angularVelocity != 0f) rotation += angularVelocity * dt;
     }
   }

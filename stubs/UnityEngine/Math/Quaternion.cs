@@ -106,8 +106,6 @@ namespace UnityEngine
       return Normalized(new Quaternion(a.x * wa + b.x * wb, a.y * wa + b.y * wb, a.z * wa + b.z * wb, a.w * wa + b.w * wb));
     }
 
-    public static Quaternion Slerp(Quaternion a, Quaternion b, float t) { return SlerpUnclamped(a, b, Mathf.Clamp01(t)); }
-
     public static Quaternion RotateTowards(Quaternion from, Quaternion to, float maxDegreesDelta)
     {
       float angle = Angle(from, to);
@@ -134,9 +132,6 @@ namespace UnityEngine
         2f * (xy + wz) * v.x + (1f - 2f * (xx + zz)) * v.y + 2f * (yz - wx) * v.z,
         2f * (xz - wy) * v.x + 2f * (yz + wx) * v.y + (1f - 2f * (xx + yy)) * v.z);
     }
-
-    public static bool operator ==(Quaternion a, Quaternion b) { return Dot(a, b) > 0.999999f; }
-    public static bool operator !=(Quaternion a, Quaternion b) { return !(a == b); }
 
     public bool Equals(Quaternion o) { return x.Equals(o.x) && y.Equals(o.y) && z.Equals(o.z) && w.Equals(o.w); }
     public override bool Equals(object o) { return o is Quaternion && Equals((Quaternion)o); }

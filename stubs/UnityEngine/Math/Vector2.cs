@@ -32,39 +32,12 @@ namespace UnityEngine
     public static Vector2 LerpUnclamped(Vector2 a, Vector2 b, float t) { return a + (b - a) * t; }
     public static Vector2 Lerp(Vector2 a, Vector2 b, float t) { return LerpUnclamped(a, b, Mathf.Clamp01(t)); }
 
-    public static Vector2 MoveTowards(Vector2 current, Vector2 target, float maxDistanceDelta)
-    {
-      Vector2 d = target - current;
-      float m = d.magnitude;
-      if (m <= maxDistanceDelta || m == 0f) return target;
-      return current + d / m * maxDistanceDelta;
-    }
-
     public static Vector2 ClampMagnitude(Vector2 v, float maxLength)
     {
       return v.sqrMagnitude > maxLength * maxLength ? v.normalized * maxLength : v;
     }
 
     public static Vector2 Scale(Vector2 a, Vector2 b) { return new Vector2(a.x * b.x, a.y * b.y); }
-
-    public static Vector2 Reflect(Vector2 inDirection, Vector2 inNormal)
-    {
-      return inDirection - 2f * Dot(inNormal, inDirection) * inNormal;
-    }
-
-    public static float Angle(Vector2 from, Vector2 to)
-    {
-      float denominator = (float)Math.Sqrt(from.sqrMagnitude * to.sqrMagnitude);
-      if (denominator < 1e-15f) return 0f;
-      float dot = Mathf.Clamp(Dot(from, to) / denominator, -1f, 1f);
-      return (float)Math.Acos(dot) * Mathf.Rad2Deg;
-    }
-
-    public static float SignedAngle(Vector2 from, Vector2 to)
-    {
-      float angle = Angle(from, to);
-      return from.x * to.y - from.y * to.x < 0f ? -angle : angle;
-    }
 
     public static implicit operator Vector2(Vector3 v) { return new Vector2(v.x, v.y); }
     public static implicit operator Vector3(Vector2 v) { return new Vector3(v.x, v.y, 0f); }

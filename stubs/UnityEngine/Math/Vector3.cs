@@ -41,45 +41,9 @@ namespace UnityEngine
     public static Vector3 LerpUnclamped(Vector3 a, Vector3 b, float t) { return a + (b - a) * t; }
     public static Vector3 Lerp(Vector3 a, Vector3 b, float t) { return LerpUnclamped(a, b, Mathf.Clamp01(t)); }
 
-    public static Vector3 MoveTowards(Vector3 current, Vector3 target, float maxDistanceDelta)
-    {
-      Vector3 d = target - current;
-      float m = d.magnitude;
-      if (m <= maxDistanceDelta || m == 0f) return target;
-      return current + d / m * maxDistanceDelta;
-    }
-
-    public static Vector3 ClampMagnitude(Vector3 v, float maxLength)
-    {
-      return v.sqrMagnitude > maxLength * maxLength ? v.normalized * maxLength : v;
-    }
-
-    public static Vector3 Scale(Vector3 a, Vector3 b) { return new Vector3(a.x * b.x, a.y * b.y, a.z * b.z); }
-
-    public static Vector3 Reflect(Vector3 inDirection, Vector3 inNormal)
-    {
-      return inDirection - 2f * Dot(inNormal, inDirection) * inNormal;
-    }
-
-    public static float Angle(Vector3 from, Vector3 to)
-    {
-      float denominator = (float)Math.Sqrt(from.sqrMagnitude * to.sqrMagnitude);
-      if (denominator < 1e-15f) return 0f;
-      float dot = Mathf.Clamp(Dot(from, to) / denominator, -1f, 1f);
-      return (float)Math.Acos(dot) * Mathf.Rad2Deg;
-    }
-
-    public static float SignedAngle(Vector3 from, Vector3 to, Vector3 axis)
-    {
-      float angle = Angle(from, to);
-      return Dot(axis, Cross(from, to)) < 0f ? -angle : angle;
-    }
-
     public static Vector3 operator +(Vector3 a, Vector3 b) { return new Vector3(a.x + b.x, a.y + b.y, a.z + b.z); }
     public static Vector3 operator -(Vector3 a, Vector3 b) { return new Vector3(a.x - b.x, a.y - b.y, a.z - b.z); }
-    public static Vector3 operator -(Vector3 a) { return new Vector3(-a.x, -a.y, -a.z); }
     public static Vector3 operator *(Vector3 a, float d) { return new Vector3(a.x * d, a.y * d, a.z * d); }
-    public static Vector3 operator *(float d, Vector3 a) { return new Vector3(a.x * d, a.y * d, a.z * d); }
     public static Vector3 operator /(Vector3 a, float d) { return new Vector3(a.x / d, a.y / d, a.z / d); }
     public static bool operator ==(Vector3 a, Vector3 b) { return (a - b).sqrMagnitude < 9.99999944E-11f; }
     public static bool operator !=(Vector3 a, Vector3 b) { return !(a == b); }

@@ -22,9 +22,5 @@ namespace UnityEngine.UI
   [RequireComponent(typeof(RectTransform))]
   public abstract class LayoutGroup : UIBehaviour { }
 
-  public class GridLayoutGroup : LayoutGroup
-  {
-    public Vector2 cellSize { get; set; } = new Vector2(100f, 100f);
-    public Vector2 spacing { get; set; } = Vector2.zero;
-  }
+  public class GridLayoutGroup : LayoutGroup { }
 }

@@ -9,12 +9,6 @@ namespace UnityEngine.EventSystems
 
   public abstract class UIBehaviour : MonoBehaviour
   {
-    protected virtual void Awake() { }
-    protected virtual void OnEnable() { }
-    protected virtual void Start() { }
-    protected virtual void OnDisable() { }
-    protected virtual void OnDestroy() { }
-
     public virtual bool IsActive() { return enabled && gameObject.activeInHierarchy; }
 
     // A component's events are its own: a clone that copied the reference gets a fresh one.

@@ -25,18 +25,13 @@ namespace UnityEngine.UI
   [RequireComponent(typeof(RectTransform))]
   public class Selectable : UIBehaviour
   {
-    public enum Transition { None, ColorTint, SpriteSwap, Animation }
-
     public bool interactable { get; set; } = true;
-    public Transition transition { get; set; } = Transition.ColorTint;
     public ColorBlock colors { get; set; } = ColorBlock.defaultColorBlock;
-    public Graphic targetGraphic { get; set; }
-    public Image image { get { return targetGraphic as Image; } set { targetGraphic = value; } }
 
     public virtual bool IsInteractable() { return interactable; }
   }
 
-  public class Button : Selectable, IPointerClickHandler, ISubmitHandler
+  public class Button : Selectable, IPointerClickHandler
   {
     public class ButtonClickedEvent : UnityEvent { }
 
@@ -44,12 +39,11 @@ namespace UnityEngine.UI
     public ButtonClickedEvent onClick { get { return Own(ref m_OnClick); } }
 
     public virtual void OnPointerClick(PointerEventData eventData) { Press(); }
-    public virtual void OnSubmit(BaseEventData eventData) { Press(); }
 
     private void Press() { if (IsActive() && IsInteractable()) onClick.Invoke(); }
   }
 
-  public class Toggle : Selectable, IPointerClickHandler
+  public class Toggle : Selectable
   {
     public class ToggleEvent : UnityEvent<bool> { }
 
@@ -62,8 +56,6 @@ namespace UnityEngine.UI
       get { return m_IsOn; }
       set { if (m_IsOn == value) return; m_IsOn = value; onValueChanged.Invoke(value); }
     }
-
-    public virtual void OnPointerClick(PointerEventData eventData) { if (IsActive() && IsInteractable()) isOn = !isOn; }
   }
 
   public class Dropdown : Selectable, IPointerClickHandler, ISubmitHandler
@@ -79,22 +71,9 @@ namespace UnityEngine.UI
     public class DropdownEvent : UnityEvent<int> { }
 
     private List<OptionData> m_Options = new List<OptionData>();
-    private int m_Value;
     private DropdownEvent m_OnValueChanged;
     public DropdownEvent onValueChanged { get { return Own(ref m_OnValueChanged); } }
     public List<OptionData> options { get { return m_Options; } set { m_Options = value ?? new List<OptionData>(); } }
-
-    public int value
-    {
-      get { return m_Value; }
-      set
-      {
-        int v = m_Options.Count == 0 ? 0 : Mathf.Clamp(value, 0, m_Options.Count - 1);
-        if (v == m_Value) return;
-        m_Value = v;
-        onValueChanged.Invoke(v);
-      }
-    }
 
     public virtual void OnPointerClick(PointerEventData eventData) { if (IsActive() && IsInteractable()) Show(); }
     public virtual void OnSubmit(BaseEventData eventData) { if (IsActive() && IsInteractable()) Show(); }
