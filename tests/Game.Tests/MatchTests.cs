@@ -129,6 +129,9 @@ public class MatchTests : GameTest {
   [InlineData(false, false, "broken")]
   [InlineData(false, true, "tackled")]
   public void TackleRollMissesBreaksOrBringsDownTheCarrier(bool lowAgilityRoll, bool lowStrengthRoll, string outcome) {
+    // The replayed wins' loot is drawn from a clock seed; a rare exp booster could lift the
+    // receiver so far above a Grunt that no critical strike is possible, so he stays at level 2.
+    TeamManager.Selected.AllPlayers.Single(p => p.Character.Character == Character.RookieWR).OverrideExpLevel(2);
     SnapToQuarterback();
     Hold(Wr, Wr.transform.position);
     PlaceDefenders(Wr.PositionInFuture(Football.LeadTime), null);
