@@ -53,8 +53,8 @@ public class CircuitMarkerManager : MonoBehaviour {
 		
 		if (Application.isPlaying)
 		{
-			HideCircuits();
 			InitCityToMarker();
+			HideCircuits();
 		}
 	}
 

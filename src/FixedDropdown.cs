@@ -25,6 +25,8 @@ public class FixedDropdown : Dropdown
     {
         Debug.Log("updating layer");
         Transform dropdownList = transform.FindChild("Dropdown List");
-        dropdownList.GetComponent<Canvas>().sortingLayerName = "ui";
+        // No list exists when the base call did not open one (a non-interactable dropdown).
+        if (dropdownList != null)
+            dropdownList.GetComponent<Canvas>().sortingLayerName = "ui";
     }
 }

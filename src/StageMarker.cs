@@ -172,12 +172,7 @@ public class StageMarker : MonoBehaviour
   {
     gameObject.SetActive(true);
 
-    _background.color = TeamManager
-                        .Selected.ActiveCityStage(City,
-                                                  TeamManager
-                                                  .Selected
-                                                  .SelectedDifficulty)
-                        .Color1;
+    _background.color = team.ActiveCityStage(City, difficulty).Color1;
 
     // Running tweens are killed without completing them, then the scale is reset so that a
     // previous pulse or punch cannot leave it enlarged.
@@ -296,14 +291,14 @@ public class StageMarker : MonoBehaviour
     check.GetComponent<Billboard>().billBoardCamera = billboardCamera;
 
     // The check starts invisible, shows during the delay, and fades out over 0.3s once its 1s rise
-    // ends.
+    // ends, then is destroyed.
     check.SetAlphaInChildren(0.0f);
     check.DOFadeWithChildren(1.0f,
                              delay: delay,
                              duration: 0.1f);
 
-    check.DOFadeWithChildren(0.0f,
-                             delay: delay + duration,
-                             duration: 0.3f);
+    check.DOFadeWithChildrenThenDestroy(0.0f,
+                                        delay: delay + duration,
+                                        duration: 0.3f);
   }
 }

@@ -77,9 +77,8 @@ public class UiAccountScreen : UiScreen {
 			var names = StageManager.Inst.GetDropdownNames (DifficultyEnum.Normal);
 			_launchLevelDropdown.options = names.Select(n=>new Dropdown.OptionData(n)).ToList();
 
-			// Stays null until the dropdown value changes, so launching before picking an entry
-			// passes a null stage.
-			Stage selectedStage = null;
+			// Starts at the first entry, which the dropdown shows until its value changes.
+			Stage selectedStage = StageManager.Inst.StageForIndex(DifficultyEnum.Normal, 0);
 			_launchLevelDropdown.onValueChanged.AsObservable().Subscribe (v => {
 				selectedStage = StageManager.Inst.StageForIndex(DifficultyEnum.Normal,v);
 			}).AddTo (this);

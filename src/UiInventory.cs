@@ -5,6 +5,7 @@ using UnityEngine;
 
 public class UiInventory : MonoBehaviour {
     private CompositeDisposable _disposable;
+    private IDisposable _itemClicks;
 
     [SerializeField] private UiTutorialOverlay _tutorialOverlay;
 
@@ -35,7 +36,7 @@ public class UiInventory : MonoBehaviour {
 
     /// <summary>
     /// Rebuilds all item views and resubscribes their clicks into OnItemClicked each time a
-    /// quantity changes.
+    /// quantity changes, releasing the previous views' clicks.
     /// </summary>
     private void Refresh(Inventory inventory, InventoryItemType itemType) {
         transform.ClearChildren();
@@ -47,7 +48,8 @@ public class UiInventory : MonoBehaviour {
             }
         }
 
-        Observable.Merge(
+        if (_itemClicks != null) _disposable.Remove(_itemClicks);
+        _itemClicks = Observable.Merge(
             transform.GetComponentsInChildrenIncludingInactive<UiInventoryItem>().Select(itemUi => itemUi.OnClickAsObservable))
             .Subscribe(_onItemClicked.OnNext)
             .AddTo(_disposable);

@@ -87,6 +87,7 @@ public class UiOffenseScreen : UiScreen {
                 _team.Player(_activeFormation.Formation, formationPositionIndex).AddExp(ConsumableItems.Get(_consumableToSpend.Value).ExpBoostAmount);
                 _team.Inventory.Remove(new InventoryItem(_consumableToSpend.Value), 1);
                 _team.HasActivatedExp = true;
+                _team.HasActivatedRbExp |= _team.Player(_activeFormation.Formation, formationPositionIndex).Category == PlayerCategory.RunningBack;
             }
         } else if (_team.HasPlayer(_activeFormation.Formation, formationPositionIndex)) {
             var player = _team.Player(_activeFormation.Formation, formationPositionIndex);

@@ -14,7 +14,7 @@ public class UiPlayerStatRow : MonoBehaviour
     public void Set(string label, float value, float boost)
     {
         _label.text      = label + ":";
-        _value.text      = value.ToString("#.#");
+        _value.text      = value.ToString("0.#");
         _boost.text = boost > 0f ? boost.ToString("+#.#") : string.Empty;
     }
 }

@@ -88,11 +88,12 @@ public class UiPurchaseScreen : MonoBehaviour
     public void Activate(string analyticsLaunchContext)
     {
         _launchContext = analyticsLaunchContext;
-        gameObject.SetActive(true);
-        // Fader restarts from transparent; pending fades are completed first so they cannot
-        // override the new one.
-        _fader.color = _fader.color.A(0);
+        // Pending fades are completed first, before the screen shows, so they cannot override the
+        // new one and a fade-out's callback cannot hide the screen again; the fader restarts from
+        // transparent.
         _fader.DOCompleteWithCallbacks();
+        gameObject.SetActive(true);
+        _fader.color = _fader.color.A(0);
         _fader.DOFade(_faderOriginalAlpha, 1);
         _buttonHolder.DORadialMovIn(_buttonHolder.GetComponent<RectTransform>().rect.width, 1);
     }

@@ -43,12 +43,12 @@ public class UiStageVictoryPlayerIcon : UiPlayerPositionIcon
 
         if (playerData == null)
         {
-            // An empty slot hides the icon. Nothing in this method shows it again, so it stays
-            // hidden even if a player is set later.
+            // An empty slot hides the icon; a player set later shows it again.
             gameObject.SetActive(false);
         }
         else
         {
+            gameObject.SetActive(true);
             playerData.OnExpLevelProgressUpdatedSlowFlow.Subscribe(_expBar.Set).AddTo(_disposable);
 
             // StartWith displays the current level immediately, before any increase arrives.

@@ -96,22 +96,28 @@ public class MenuTests : GameTest {
     Assert.False(details.gameObject.activeSelf);
   }
 
-  [Fact]
-  public void PlayChecksTheLineupAndGoesToTheMatchupOnceItIsComplete() {
-    var team = TeamManager.Selected;
-    team.AddPlayer(PlayerData.Create(team, Character.RookieWR));
-    var root = Build<UiRoot>(null, 2);
+  // The offense screen under a UiRoot, its formation holding the scene's seven slots.
+  static UiOffenseScreen BuildOffenseScreen(out UiRoot root, out UiFormation formation) {
+    root = Build<UiRoot>(null, 2);
     root.gameObject.SetActive(true);
     var screen = Build<UiOffenseScreen>(root.transform, 3);
     // The header's store screen stays hidden, as UiRoot keeps it: its Awake needs the boot scene's Launcher.
     Get<UiPurchaseScreen>(Get<UiHeader>(screen, "_header"), "_purchaseScreen").gameObject.SetActive(false);
-    var formation = Get<UiFormation>(screen, "_formationSingleback_7");
+    formation = Get<UiFormation>(screen, "_formationSingleback_7");
     Field(formation, "_template").SetValue(formation, Get<UiOffensePlayerIcon>(screen, "_offensePlayerIconTemplate"));
     foreach (var position in new[] { "Lt", "C", "Rt", "WrLeft", "Te", "Qb", "Rb" }) {
       var slot = new GameObject(position, typeof(RectTransform));
       slot.transform.SetParent(formation.transform, false);
       Build<UiOffensePlayerIcon>(slot.transform, 2).gameObject.SetActive(true);
     }
+    return screen;
+  }
+
+  [Fact]
+  public void PlayChecksTheLineupAndGoesToTheMatchupOnceItIsComplete() {
+    var team = TeamManager.Selected;
+    team.AddPlayer(PlayerData.Create(team, Character.RookieWR));
+    var screen = BuildOffenseScreen(out var root, out var formation);
     var stage = StageManager.Inst.StageForIndex(DifficultyEnum.Normal, 1);
     screen.ActivateScreen(team, stage);
     Action<FormationSingleBack_7> tapSlot = p => formation.IconForPosition<UiOffensePlayerIcon>((int)p).Button.OnPointerClick(null);
@@ -139,6 +145,63 @@ public class MenuTests : GameTest {
     Click(screen, "_playButton");
     Assert.Equal(boxes, root.GetComponentsInChildren<MessageBox>().Length);
     Assert.Equal(stage.TeamName, Get<Text>(Get<UiMatchupScreen>(screen, "_matchupScreen"), "_opponentName").text);
+  }
+
+  [Fact]
+  public void SpendingExpOnARunningBackInTheFormationMarksTheRbExpStepDone() {
+    var team = TeamManager.Selected;
+    team.AddPlayer(PlayerData.Create(team, Character.RookieRB));
+    team.AllPlayers.Last().PositionInFormation(FormationEnum.SingleBack_Seven, (int)FormationSingleBack_7.Rb);
+    team.Inventory.Add(new InventoryItem(Consumable.ExpBronze), 1);
+    Build<UiInventoryItemFactory>().gameObject.SetActive(true);
+    var screen = BuildOffenseScreen(out _, out var formation);
+    screen.ActivateScreen(team, null, Consumable.ExpBronze);
+
+    formation.IconForPosition<UiOffensePlayerIcon>((int)FormationSingleBack_7.Rb).Button.OnPointerClick(null);
+    Assert.Equal(0, team.Inventory.Quantity(Consumable.ExpBronze));
+    Assert.True(team.HasActivatedRbExp);
+  }
+
+  [Fact]
+  public void StoreScreenFadesOutToHiddenAndStaysUpWhenReopenedDuringTheFade() {
+    new GameObject("Launcher").AddComponent<Launcher>().enabled = false;
+    var store = Build<UiPurchaseScreen>();
+    store.Activate("shop");
+    store.Deactivate();
+    RunFrames(61);
+    Assert.False(store.gameObject.activeSelf);
+
+    store.Activate("shop");
+    store.Deactivate();
+    RunFrames(30);
+    store.Activate("shop");
+    RunFrames(61);
+    Assert.True(store.gameObject.activeSelf);
+  }
+
+  [Fact]
+  public void DropdownListGoesOnTheUiLayerAndAClosedDropdownIgnoresTaps() {
+    var dropdown = new GameObject("Dropdown", typeof(RectTransform)).AddComponent<FixedDropdown>();
+    dropdown.interactable = false;
+    dropdown.OnPointerClick(null);
+    dropdown.OnSubmit(null);
+    Assert.Null(dropdown.transform.Find("Dropdown List"));
+
+    dropdown.interactable = true;
+    dropdown.OnPointerClick(null);
+    Assert.Equal("ui", dropdown.transform.Find("Dropdown List").GetComponent<Canvas>().sortingLayerName);
+  }
+
+  [Fact]
+  public void VictoryIconHidesAnEmptySlotAndShowsItAgainForAPlayer() {
+    var icon = Build<UiStageVictoryPlayerIcon>();
+    icon.gameObject.SetActive(true);
+    icon.Set(null, "RB");
+    Assert.False(icon.gameObject.activeSelf);
+
+    icon.Set(TeamManager.Selected.AllPlayers.First(), "C");
+    Assert.True(icon.gameObject.activeSelf);
+    Assert.Equal("C", Get<Text>(icon, "_position").text);
   }
 
   [Fact]
