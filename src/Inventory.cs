@@ -49,9 +49,9 @@ public class Inventory {
     // Values arrive as long from the JSON layer, hence the double cast. A duplicate Id throws in
     // ToDictionary.
     var deserialisedItems = items.ToDictionary(item => (int) (long) item["Id"], item => (int) (long) item["Quantity"]);
-    // This map uses the default int ordering instead of InventoryItemComparer, and loaded ids are
-    // not checked against the known item ranges.
-    return new Inventory{_items = new SortedDictionary<int, int>(deserialisedItems)};
+    // Ordered by InventoryItemComparer, as a new Inventory is; loaded ids are not checked against
+    // the known item ranges.
+    return new Inventory{_items = new SortedDictionary<int, int>(deserialisedItems, new InventoryItemComparer())};
   }
 
   private Subject<InventoryItem> _onItemQuantityChanged = new Subject<InventoryItem>();

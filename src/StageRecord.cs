@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using UnityEngine;
 using Random = UnityEngine.Random;
 
@@ -22,7 +23,7 @@ public class StageRecord
         {
             StageId = (int) (long) d["Id"],
             IsWin = ((int) (long) d["S"]) > 0,
-            Time = DateTime.Parse((string) d["T"])
+            Time = DateTime.Parse((string) d["T"], CultureInfo.InvariantCulture)
         };
     }
 
@@ -31,9 +32,8 @@ public class StageRecord
         var r = new Dictionary<string, object>();
         r["Id"] = StageId;
         r["S"] = IsWin ? 1 : 0;
-        // "G" is culture-dependent, so Parse on a device with a different culture may read the
-        // date wrongly or throw.
-        r["T"] = Time.ToString("G");
+        // Written and read in the invariant culture, so a change of device locale reads it the same.
+        r["T"] = Time.ToString("G", CultureInfo.InvariantCulture);
         return r;
     }
 }

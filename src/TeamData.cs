@@ -2,6 +2,7 @@ using UnityEngine;
 using System.Collections.Generic;
 using System.Linq;
 using System;
+using System.Globalization;
 using UniRx;
 
 public class TeamData
@@ -64,7 +65,7 @@ public class TeamData
 			{ "SelectedCircuit", SelectedCircuit.Id},
 			{ "SelectedDifficulty", (long)SelectedDifficulty},
 			{ "Players", _players.Select(p => p.Serialize()).ToList()},
-			{ "LastResetDate", _lastResetDate.ToString()},
+			{ "LastResetDate", _lastResetDate.ToString(CultureInfo.InvariantCulture)},
 			{ "HasActivatedABenchPlayer", HasActivatedABenchPlayer},
 			{ "HasActivatedATePlayer", HasActivatedATePlayer},
 			{ "HasActivatedAnRbPlayer", HasActivatedAnRbPlayer},
@@ -99,7 +100,7 @@ public class TeamData
 			ExpOnLevel = (int)(long)d["ExpOnLevel"],
 			SelectedCircuit = StageManager.Inst.GetCircuit((int)(long)d["SelectedCircuit"]),
 			SelectedDifficulty = (DifficultyEnum)(int)(long)d["SelectedDifficulty"],
-			_lastResetDate = DateTime.Parse((string)d["LastResetDate"]),
+			_lastResetDate = DateTime.Parse((string)d["LastResetDate"], CultureInfo.InvariantCulture),
 
 			HasActivatedABenchPlayer = (bool)d["HasActivatedABenchPlayer"],
 			HasActivatedATePlayer = (bool)d["HasActivatedATePlayer"],
@@ -486,6 +487,11 @@ public class TeamData
 
 			var newLevelData = TeamLevels.Get(ExpLevel);
 			AddGold(newLevelData.GoldReward);
+			// A level-up refills stamina up to the new level's MaxStamina; more than that is kept.
+			if (Stamina < newLevelData.MaxStamina)
+			{
+				AddStamina(newLevelData.MaxStamina - Stamina);
+			}
 			// Stored by level so the slow-flow level-up stream can replay the matching event once
 			// the animated exp bar reaches that level.
 			_levelUpEventsSent[newLevelData.Level] = new TeamLevelUpEvent {

@@ -37,12 +37,12 @@ public class TeamDataDebugView : MonoBehaviour {
 
 	void Start () {
 		// StartWith seeds the fields with the current total before any increase fires; _exp is
-		// progress within the current level, e.g. total 250 with 200 needed through the previous
+		// progress within the current level, e.g. total 250 with 200 needed to reach the current
 		// level gives 50.
 		TeamManager.Selected.OnTotalExpIncreased.StartWith(TeamManager.Selected.TotalExp).Subscribe(exp => {
 			_totalExp = exp;
 			var  currLevel = TeamLevels.LevelForTotalExp(exp);
-			var expToCurrLevel = currLevel > 1 ? TeamLevels.TotalExpRequiredForLevel(currLevel - 1) : 0;
+			var expToCurrLevel = currLevel > 1 ? TeamLevels.TotalExpRequiredForLevel(currLevel) : 0;
 			_exp = exp - expToCurrLevel;
         }).AddTo(this);
 
@@ -55,9 +55,9 @@ public class TeamDataDebugView : MonoBehaviour {
 			_maxStamina = newLevelData.MaxStamina;
 			_maxHeroLevel = newLevelData.MaxHeroLevel;
 
-			// Reads one level past the current one; at the top level this depends on what
-			// TeamLevels.Get returns for an out-of-range level.
-			var nextlevelData = TeamLevels.Get(newLevelData.Level + 1);
+			// Reads one level past the current one; at level 90, the top of the table, the level
+			// itself.
+			var nextlevelData = TeamLevels.Get(Mathf.Min(newLevelData.Level + 1, 90));
 			_nextExpRequired = nextlevelData.ExpRequired;
 			_nextLevelUnlocksCircuit = nextlevelData.UnlocksCircuit != null ? nextlevelData.UnlocksCircuit.Name : string.Empty;
 			_nextMaxStamina = nextlevelData.MaxStamina;

@@ -1,7 +1,9 @@
 using System.Buffers.Text;
 using System.Collections.Generic;
+using System.Globalization;
 using System.IO;
 using System.Linq;
+using System.Reflection;
 using System.Text;
 using UniRx;
 using UnityEngine;
@@ -118,15 +120,15 @@ public class ProgressTests : GameTest {
   }
 
   [Fact]
-  public void ReplayedStagesBuyStaminaWithGoldThenForceAResetWhenGoldIsShort() {
-    // 80 stamina covers six 12-stamina stages; the seventh buys Stamina_1 for 20 of the 24 gold
-    // (12 + 12 at team level 2); the fourteenth finds 16 gold (level 3 paid 12) and resets to 60.
+  public void ReplayedStagesSpendStaminaThatTeamLevelUpsRefill() {
+    // 80 stamina, 12 a stage: the level-ups to 2 and 3 refill it to 60, so fourteen stages need
+    // no purchase and no reset, and leave 12.
     Assert.Equal("menu", Program.Boot("_launchMode=Menus_Home", "_startupStageIndex=14"));
     var team = TeamManager.Selected;
     Assert.Equal(3, team.ExpLevel);
-    Assert.Equal(12 + 12 + 12 - Products.Inst.Details(Product.Stamina_1).VirtualCost, team.Gold);
-    Assert.Equal(1, team.ResetsProcessed);
-    Assert.Equal(60 - 12, team.Stamina);
+    Assert.Equal(12 + 12 + 12, team.Gold);
+    Assert.Equal(0, team.ResetsProcessed);
+    Assert.Equal(60 - 4 * 12, team.Stamina);
     Assert.Equal(Product.Stamina_1, team.NextStaminaPurchaseProduct);
     // The first circuit's final Normal round (id 14) was won on the way.
     Assert.True(team.HasUnlockedElite);
@@ -187,15 +189,57 @@ public class ProgressTests : GameTest {
   }
 
   [Fact]
-  public void TeamExpPassesSeveralLevelsCarryingTheRestAndPayingEachLevelsGold() {
+  public void TeamExpPassesSeveralLevelsCarryingTheRestAndPayingEachLevelsGoldAndStamina() {
     var team = BaseTeam();
-    var levelUps = new List<int>();
-    team.OnExpLevelChanged.Subscribe(e => levelUps.Add(e.Level.Level));
-    team.AddExp(25 + 25 + 25 + 7);
+    var levelUps = new List<TeamLevelUpEvent>();
+    team.OnExpLevelChanged.Subscribe(levelUps.Add);
+    team.AddExp(25);
+    team.SpendStamina(70);
+    team.AddExp(25 + 25 + 7);
     Assert.Equal(4, team.ExpLevel);
     Assert.Equal(7, team.ExpOnLevel);
-    Assert.Equal(new[] { 2, 3, 4 }, levelUps);
+    Assert.Equal(new[] { 2, 3, 4 }, levelUps.Select(e => e.Level.Level));
     Assert.Equal(12 + 12 + 12 + 0, team.Gold);
+    // Each level-up refills stamina to its MaxStamina (60, 60, 63); the base team's 80 is kept.
+    Assert.Equal(new[] { 80, 10, 60 }, levelUps.Select(e => e.PrevStamina));
+    Assert.Equal(new[] { 80, 60, 63 }, levelUps.Select(e => e.NewStamina));
+    Assert.Equal(63, team.Stamina);
+  }
+
+  [Fact]
+  public void TheDebugViewReachesAndLoadsTheTopTeamLevel() {
+    var team = BaseTeam();
+    var reaching = new GameObject("DebugView").AddComponent<TeamDataDebugView>();
+    RunFrames(1);
+    team.AddExp(TeamLevels.TotalExpRequiredForLevel(90));
+    var loading = new GameObject("DebugView").AddComponent<TeamDataDebugView>();
+    RunFrames(1);
+    Assert.Empty(Errors);
+    Assert.All(new[] { reaching, loading }, view => {
+      Assert.Equal(90, view._level);
+      Assert.Equal(TeamLevels.Get(90).MaxHeroLevel, view._nextMaxHeroLevel);
+    });
+  }
+
+  [Fact]
+  public void SaveDatesReadBackAfterTheLocaleChanges() {
+    var culture = CultureInfo.CurrentCulture;
+    var time = new System.DateTime(2024, 1, 5, 15, 4, 5);
+    try {
+      CultureInfo.CurrentCulture = new CultureInfo("en-US");
+      Program.Boot("_launchMode=Menus_Home", "_startupStageIndex=1");
+      TeamManager.Selected.RecordStageCompletion(Normal(1), FormationEnum.SingleBack_Seven, true, new Inventory());
+      TeamManager.Selected.UnprocessedStageRecord.Time = time;
+      var lastReset = typeof(TeamData).GetField("_lastResetDate", BindingFlags.NonPublic | BindingFlags.Instance);
+      lastReset.SetValue(TeamManager.Selected, time);
+      TeamManager.SaveToDisk();
+      CultureInfo.CurrentCulture = new CultureInfo("en-GB");
+      Assert.Equal("menu", Restart("_launchMode=Persisted"));
+      Assert.Equal(time, TeamManager.Selected.Records(Normal(1)).Single().Time);
+      Assert.Equal(time, lastReset.GetValue(TeamManager.Selected));
+    } finally {
+      CultureInfo.CurrentCulture = culture;
+    }
   }
 
   [Fact]
