@@ -91,16 +91,13 @@ public class AiPlayDirector : MonoBehaviour
                         // that is maybe just 5 feet and think it's closer than someone between us
                         // So, prefer people who are closest to position directly under the receiver
                         float magTangent = Mathf.Abs(d.x / d.y);
-                        // The score is compared against closestDist, but only the raw squared
-                        // distance is stored there. Later candidates are therefore measured
-                        // against a bare distance, not a weighted one.
                         if (!closestDist.HasValue || dist * magTangent * magTangent < closestDist.Value)
                         {
                              // A defender already covering a man is taken only if another defender
                              // also has that man, so no receiver is left uncovered.
                              if (otherPlayer.Ai.ManTarget == null || HasBackupManCoverage(otherPlayer.Ai))
                              {
-                                    closestDist = dist;
+                                    closestDist = dist * magTangent * magTangent;
                                     closestAiPlayer = otherPlayer.Ai;
                              }
                         }
@@ -269,7 +266,7 @@ public class AiPlayDirector : MonoBehaviour
         {
             foreach (Player p in Team.Players)
             {
-                p.Ai.SetTask(PlayerAiTask.RunBlock);
+                p.Ai.SetTask(PlayerAiTask.PassRush);
             }
 
         }

@@ -141,7 +141,7 @@ public class FieldEffects : MonoBehaviour
     
     /// <summary>
     /// Lays out one icon per unit of quantity in a row and flies each to a fixed screen corner,
-    /// giving the item to the team when its shrink finishes.
+    /// giving the item to the team and removing the icon when its shrink finishes.
     /// </summary>
     public void showInventoryItems(Team team, Inventory items, Vector2 position)
     {
@@ -192,6 +192,7 @@ public class FieldEffects : MonoBehaviour
                         // Acquisition is tied to this final tween, so clearing tweens before it
                         // completes may skip giving the item.
                         team.AcquireFieldLoot(uiItem.Item);
+                        Destroy(uiItem.gameObject);
                     });
                 
                     index++;

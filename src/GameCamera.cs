@@ -135,8 +135,7 @@ public class GameCamera : MonoBehaviour
         float angleTouchingBackmostPlayer = _camera.fieldOfView * Mathf.Deg2Rad;
         float bTo_CamCenterAngle = angleTouchingBackmostPlayer;
         float aTo_CamCenterAngle = 90 * Mathf.Deg2Rad + _rotationX * Mathf.Deg2Rad - angleTouchingBackmostPlayer / 2;
-        // This mixes degrees (180) with radians, so the result is not an angle in a single unit.
-        float cTo_CamCenterAngle = 180 - bTo_CamCenterAngle - aTo_CamCenterAngle;
+        float cTo_CamCenterAngle = 180 * Mathf.Deg2Rad - bTo_CamCenterAngle - aTo_CamCenterAngle;
         float backmostPlayerToForemostPlayer = (foremostPlayerYParFocal - backmostPlayerYParFocalPos);
         float requiredCameraDistance = backmostPlayerToForemostPlayer / Mathf.Sin(bTo_CamCenterAngle) * (Mathf.Sin(cTo_CamCenterAngle));
 

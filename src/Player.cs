@@ -101,7 +101,7 @@ public class Player: MonoBehaviour
             _originalGlowScale = _originalGlowScale ?? _glow.transform.localScale;
             _glow.gameObject.SetActive(value);
             // Any running pulse is killed before a new one starts, so loops never stack.
-            _glow.DOKill();
+            _glow.transform.DOKill();
 
             if (value)
             {
@@ -615,6 +615,7 @@ public class Player: MonoBehaviour
     public void Tackle(Player otherPlayer, bool isCritStrike, float recoveryTime = 1f)
     {
         _rigidBody.AddForce((otherPlayer.transform.localPosition - transform.localPosition).normalized * _rigidBody.mass * 1500f * (isCritStrike ? 1.6f : 1));
+        _timeUntilTackleRecovery = recoveryTime;
     }
 
     void OnCollisionEnter2D(Collision2D c)
@@ -720,8 +721,8 @@ public class Player: MonoBehaviour
             {
                 // Whichever side has possession counts as offense here, even when neither player
                 // holds the ball.
-                Player defensivePlayer = _team.HasPosession ? this: p;
-                Player offensivePlayer = _team.HasPosession ? p : this;
+                Player defensivePlayer = _team.HasPosession ? p : this;
+                Player offensivePlayer = _team.HasPosession ? this : p;
 
                 // Each action is rolled only while that player's block cooldown is exactly zero.
                 // LateUpdate clamps the cooldown at 0, so the equality test holds once it has run

@@ -434,12 +434,12 @@ public class Team : MonoBehaviour
             InstantiateFormation(Match.Inst.LineOfScrimmage);
         }
         else if (playStage == PlayStageEnum.InPlay) {
-            // Routes are saved at snap time, indexed by formation slot, so the next lineup can
-            // restore them when AutoRecallLastPlay is on.
+            // Routes are saved at snap time, indexed by formation slot (an empty slot keeps its
+            // default route), so the next lineup can restore them when AutoRecallLastPlay is on.
             if (IsOffense) {
-                previousOffenseRoutes = _players.Select(p => p.PlayerRoute.GetRoute()).ToList();
+                previousOffenseRoutes = _positionToPlayer.Select((p, x) => p != null ? p.PlayerRoute.GetRoute() : FormationManager.Position(_formation, x).route).ToList();
             } else {
-                previousDefenseRoutes = _players.Select(p => p.PlayerRoute.GetRoute()).ToList();
+                previousDefenseRoutes = _positionToPlayer.Select((p, x) => p != null ? p.PlayerRoute.GetRoute() : FormationManager.Position(_formation, x).route).ToList();
             }
         }
     }

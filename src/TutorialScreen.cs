@@ -93,7 +93,7 @@ public class TutorialScreen : MonoBehaviour
         hikeOverlay.FlyOut(true);
       })
 
-      .SelectMany(Match.Inst.OnAfterPlayEnd
+      .SelectMany(Match.Inst.OnAfterPlayEnd.Take(1)
         .Do(result => Analytics.LogEvent("Tutorial", "1", "End_" + result))
         .Where(result => result == PlayEndReasonEnum.Touchdown))
 
@@ -112,7 +112,7 @@ public class TutorialScreen : MonoBehaviour
           Team.Offense.Player(PlayerCategory.Quarterback).GetComponent<PlayerRoute>().IsSelected = true;
         })
 
-      .SelectMany(_ => Match.Inst.OnAfterHike)
+      .SelectMany(_ => Match.Inst.OnAfterHike.Take(1))
         .Do(_ => Analytics.LogEvent("Tutorial", "2", "HikeComplete"))
 
       .Do(_ => {
@@ -137,7 +137,7 @@ public class TutorialScreen : MonoBehaviour
       })
 
       .SelectMany(
-        Match.Inst.OnAfterPlayEnd
+        Match.Inst.OnAfterPlayEnd.Take(1)
           .Do(result => Analytics.LogEvent("Tutorial", "2", "End_" + result))
           .Where(result => result == PlayEndReasonEnum.Touchdown)).Take(1)
       .AsUnitObservable();
@@ -255,7 +255,7 @@ public class TutorialScreen : MonoBehaviour
       .Do(_ => {
         _hudRoot.ShowInfoText("Run to the <color=em>end zone</color>", 5f);
       })
-      .SelectMany(Match.Inst.OnBeforePlayEnd.Do(_ => Time.timeScale = 1f)
+      .SelectMany(Match.Inst.OnBeforePlayEnd.Take(1).Do(_ => Time.timeScale = 1f)
         .Do(result => Analytics.LogEvent("Tutorial", "3", "End_" + result))
         .Where(result => result == PlayEndReasonEnum.Touchdown))
       .Take(1)
@@ -298,7 +298,7 @@ public class TutorialScreen : MonoBehaviour
             ;
       })
       .SelectMany(
-        Match.Inst.OnAfterPlayEnd
+        Match.Inst.OnAfterPlayEnd.Take(1)
           .Do(result => Analytics.LogEvent("Tutorial", "4", "End_" + result))
           .Where(result => result == PlayEndReasonEnum.Touchdown)).Take(1)
       .Do(_ => _hudRoot.HideInfoText())
@@ -342,7 +342,7 @@ public class TutorialScreen : MonoBehaviour
         }
       })
       .SelectMany(
-        Match.Inst.OnAfterPlayEnd
+        Match.Inst.OnAfterPlayEnd.Take(1)
           .Do(result => Analytics.LogEvent("Tutorial", "5", "End_" + result))
           .Where(result => result == PlayEndReasonEnum.Touchdown)).Take(1)
       .Do(_ => _hudRoot.HideInfoText())

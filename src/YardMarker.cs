@@ -27,6 +27,11 @@ public class YardMarker : MonoBehaviour {
 	public void Show()
 	{
 		var fadeTime = 0.3f;
+		// Hide's tweens still running would deactivate the marker and fade it out again.
+		transform.DOKill();
+		background.DOKill();
+		displayText.DOKill();
+		outline.DOKill();
 		gameObject.SetActive(true);
 		transform.RotationZ(Team.Offense.Direction > 0 ? 90 : 270);
 		transform.position = new Vector2(Team.Offense.Direction*17.5f, Match.Inst.LineOfScrimmage);

@@ -60,6 +60,58 @@ public class MatchTests : GameTest {
   }
 
   [Fact]
+  public void AnyOtherDefenseFormationBlitzesTheQuarterback() {
+    // A stage row naming another defense formation gets the all-out blitz.
+    typeof(Stage).GetProperty("DefenseFormation").SetValue(_stage, FormationEnum.SingleBack_Seven);
+    RunUntil(() => Match.Inst.PlayStage == PlayStageEnum.LinedUp);
+    RunFrames(1);
+
+    Assert.Equal(7, Away.Players.Count());
+    Assert.All(Away.Players, d => Assert.Same(Qb, d.Ai.ManTarget));
+  }
+
+  [Fact]
+  public void CameraFramesThePlayersUpToTheBufferAheadOfTheForemost() {
+    RunUntil(() => Match.Inst.PlayStage == PlayStageEnum.LinedUp);
+    var cam = UiScreenSplitter.Inst.GameCameras.Single();
+    Set(cam, "_fovX", 60f, "_rotationX", 30f);
+    RunFrames(1);
+
+    // The offense heads up the field, so the view's top edge lies 5 m past the foremost player.
+    var foremost = Home.Players.Concat(Away.Players).Max(p => p.transform.position.y);
+    Assert.InRange(cam.InnerCamera.WorldToScreenPoint(new Vector3(0f, foremost + 5f, 0f)).y, Screen.height - 1f, Screen.height + 1f);
+  }
+
+  [Fact]
+  public void BlockRollsGoToTheSideWithTheBall() {
+    RunUntil(() => Match.Inst.PlayStage == PlayStageEnum.LinedUp);
+    var defender = Away.Players.First();
+    Player evaded = null;
+    Wr.OnGotBlockedEvaded.Subscribe(e => evaded = e.Other);
+
+    // The receiver, on the team with the ball, rolls to evade the block.
+    SeedRolls(roll => roll < 0.01f);
+    Collide(Wr, defender);
+    Assert.Same(defender, evaded);
+  }
+
+  [Fact]
+  public void RecalledRoutesGoBackToTheirOwnSlots() {
+    Set(MatchConstants.Inst, "_autoRecallLastPlay", true);
+    RunUntil(() => Match.Inst.PlayStage == PlayStageEnum.LinedUp);
+    Wr.PlayerRoute.SetTargetPos((Vector2)Wr.transform.position + new Vector2(3f, 9f));
+    var ends = Home.Players.Select(p => p.PlayerRoute.GetRoute().positions.LastOrDefault()).ToList();
+
+    Snap();
+    Match.Inst.EndPlay(PlayEndReasonEnum.Tackled, new Vector2(0f, 24f));
+    RunUntil(() => Match.Inst.PlayStage == PlayStageEnum.LinedUp);
+    // Each route ends where it did, to within a step; the center, in the second slot, keeps his
+    // own route, not the receiver's.
+    var after = Home.Players.Select(p => p.PlayerRoute.GetRoute().positions.LastOrDefault()).ToList();
+    Assert.All(ends.Zip(after), e => Assert.True((e.First - e.Second).magnitude < 1f));
+  }
+
+  [Fact]
   public void OutOfBoundsSetsTheLineAndCountsDownsToAFirstDown() {
     RunFrames(1);
     Assert.Equal(25f, Match.Inst.LineOfScrimmage);
@@ -153,6 +205,10 @@ public class MatchTests : GameTest {
     Assert.True(carrierStrength > tacklerStrength);
     if (outcome == "miss") {
       Assert.Equal(new[] { carrierStrength, tacklerStrength }, new[] { carrierLeft, tacklerLeft });
+      Assert.Equal(PlayStageEnum.InPlay, Match.Inst.PlayStage);
+      // The tackler is still recovering, so staying in contact rolls no new tackle.
+      SeedRolls(roll => roll > 0.95f, roll => roll < 0.05f);
+      Collide(Wr, tackler);
       Assert.Equal(PlayStageEnum.InPlay, Match.Inst.PlayStage);
     }
     else if (outcome == "broken") {
@@ -255,6 +311,15 @@ public class MatchTests : GameTest {
     Assert.Equal(target, (Vector2)CheckMark.Drawn.Last().transform.position);
     Qb.PlayerRoute.SetTargetPos(target + Vector2.up);
     Assert.Equal(6, CheckMark.Drawn.Count);
+
+    // A failed play is retried; its hike and end count once, not once more for each earlier try.
+    Match.Inst.EndPlay(PlayEndReasonEnum.Tackled, Qb.transform.position);
+    RunUntil(() => Match.Inst.PlayStage == PlayStageEnum.LinedUp);
+    Football.Inst.player.HikeBall(Qb);
+    Assert.Equal(9, CheckMark.Drawn.Count);
+    Match.Inst.EndPlay(PlayEndReasonEnum.Tackled, Qb.transform.position);
+    RunUntil(() => Match.Inst.PlayStage == PlayStageEnum.LinedUp);
+    Assert.Equal(2, Log.Count(m => m == "Tutorial:2:End_Tackled"));
   }
 
   // --- Playing ---
