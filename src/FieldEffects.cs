@@ -186,7 +186,7 @@ public class FieldEffects : MonoBehaviour
                     // Aims at a point 10 units along the ray through screen pixel (100, top of
                     // this camera's viewport). Example with index 2: delay = 2*0.3 + 0.5 + 0.5 =
                     // 1.6s.
-                    uiItem.transform.DOMove(cam.InnerCamera.ScreenPointToRay(new Vector2(100, cam.InnerCamera.rect.height * Screen.height)).GetPoint(10), looseGearMaskMoveTime).SetDelay(index*looseGearDelayBetween + looseGearMoveTime + looseGearMaskDelay).AddTo(_inventoryItemTweens);
+                    uiItem.transform.DOMove(cam.InnerCamera.ScreenPointToRay(new Vector2(100, cam.InnerCamera.rect.yMax * Screen.height)).GetPoint(10), looseGearMaskMoveTime).SetDelay(index*looseGearDelayBetween + looseGearMoveTime + looseGearMaskDelay).AddTo(_inventoryItemTweens);
                     uiItem.transform.DOScale(scale*0.1f, looseGearMaskMoveTime).SetDelay(index*looseGearDelayBetween + looseGearMoveTime + looseGearMaskDelay).AddTo(_inventoryItemTweens, () =>
                     {
                         // Acquisition is tied to this final tween, so clearing tweens before it

@@ -120,7 +120,7 @@ public class ProgressTests : GameTest {
   }
 
   [Fact]
-  public void ReplayedStagesSpendStaminaThatTeamLevelUpsRefill() {
+  public void ReplayedStagesSpendStaminaThatLevelUpsRefillThenBuyItWithGoldOrForceAReset() {
     // 80 stamina, 12 a stage: the level-ups to 2 and 3 refill it to 60, so fourteen stages need
     // no purchase and no reset, and leave 12.
     Assert.Equal("menu", Program.Boot("_launchMode=Menus_Home", "_startupStageIndex=14"));
@@ -129,9 +129,20 @@ public class ProgressTests : GameTest {
     Assert.Equal(12 + 12 + 12, team.Gold);
     Assert.Equal(0, team.ResetsProcessed);
     Assert.Equal(60 - 4 * 12, team.Stamina);
-    Assert.Equal(Product.Stamina_1, team.NextStaminaPurchaseProduct);
     // The first circuit's final Normal round (id 14) was won on the way.
     Assert.True(team.HasUnlockedElite);
+
+    // Short of stamina, the launcher buys Stamina_1 (80) for 20 of the 36 gold; short again with
+    // 16 gold, it forces a reset to 60.
+    var forceSpend = typeof(Launcher).GetMethod("ForceSpendStamina", BindingFlags.NonPublic | BindingFlags.Instance);
+    forceSpend.Invoke(Launcher.Inst, new object[] { 24 });
+    Assert.Equal(12 + 80 - 24, team.Stamina);
+    Assert.Equal(36 - Products.Inst.Details(Product.Stamina_1).VirtualCost, team.Gold);
+    team.SpendStamina(60);
+    forceSpend.Invoke(Launcher.Inst, new object[] { 12 });
+    Assert.Equal(1, team.ResetsProcessed);
+    Assert.Equal(60 - 12, team.Stamina);
+    Assert.Equal(Product.Stamina_1, team.NextStaminaPurchaseProduct);
   }
 
   [Fact]
