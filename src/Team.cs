@@ -436,10 +436,11 @@ public class Team : MonoBehaviour
         else if (playStage == PlayStageEnum.InPlay) {
             // Routes are saved at snap time, indexed by formation slot (an empty slot keeps its
             // default route), so the next lineup can restore them when AutoRecallLastPlay is on.
+            var routes = _positionToPlayer.Select((p, x) => p != null ? p.PlayerRoute.GetRoute() : FormationManager.Position(_formation, x).route).ToList();
             if (IsOffense) {
-                previousOffenseRoutes = _positionToPlayer.Select((p, x) => p != null ? p.PlayerRoute.GetRoute() : FormationManager.Position(_formation, x).route).ToList();
+                previousOffenseRoutes = routes;
             } else {
-                previousDefenseRoutes = _positionToPlayer.Select((p, x) => p != null ? p.PlayerRoute.GetRoute() : FormationManager.Position(_formation, x).route).ToList();
+                previousDefenseRoutes = routes;
             }
         }
     }

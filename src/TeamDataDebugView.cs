@@ -42,7 +42,7 @@ public class TeamDataDebugView : MonoBehaviour {
 		TeamManager.Selected.OnTotalExpIncreased.StartWith(TeamManager.Selected.TotalExp).Subscribe(exp => {
 			_totalExp = exp;
 			var  currLevel = TeamLevels.LevelForTotalExp(exp);
-			var expToCurrLevel = currLevel > 1 ? TeamLevels.TotalExpRequiredForLevel(currLevel) : 0;
+			var expToCurrLevel = TeamLevels.TotalExpRequiredForLevel(currLevel);
 			_exp = exp - expToCurrLevel;
         }).AddTo(this);
 
