@@ -18,7 +18,7 @@ public class StateRegionDefinition
 
       // The minimum corner of all state sprites. The first child of each state must carry a
       // SpriteRenderer.
-      var high =
+      var min =
         new Vector2(States.Min(s => s.GetChild(0)
                                      .GetComponent<SpriteRenderer>()
                                      .bounds.min.x),
@@ -26,7 +26,7 @@ public class StateRegionDefinition
                                      .GetComponent<SpriteRenderer>()
                                      .bounds.min.y));
 
-      var low =
+      var max =
         new Vector2(States.Max(s => s.GetChild(0)
                                      .GetComponent<SpriteRenderer>()
                                      .bounds.max.x),
@@ -36,13 +36,13 @@ public class StateRegionDefinition
 
       // World bounds are turned into the space of the first state's parent, which assumes all
       // states share that parent. An empty list throws in Min before this point.
-      var localHigh = _states[0].parent.InverseTransformPoint(high);
-      var localLow = _states[0].parent.InverseTransformPoint(low);
+      var localMin = _states[0].parent.InverseTransformPoint(min);
+      var localMax = _states[0].parent.InverseTransformPoint(max);
 
-      Bounds = new Rect(localHigh.x,
-                        localHigh.y,
-                        localLow.x - localHigh.x,
-                        localLow.y - localHigh.y);
+      Bounds = new Rect(localMin.x,
+                        localMin.y,
+                        localMax.x - localMin.x,
+                        localMax.y - localMin.y);
     }
   }
 }
