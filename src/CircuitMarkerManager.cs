@@ -34,7 +34,7 @@ public class CircuitMarkerManager : MonoBehaviour {
 			// markers exist.
 			return TransformExtensions.GetComponentsInChildrenIncludingInactive<StageMarker>(this).Aggregate(
 				Observable.Empty<City>(), 
-				(observable, city) => Observable.Merge(observable, city.OnCityClicked)
+				(observable, marker) => Observable.Merge(observable, marker.OnCityClicked)
 			);
 		} 
 	}

@@ -187,7 +187,7 @@ public class StageMarker : MonoBehaviour
 
     // True only when stages were newly completed since prevStars and the city is now complete.
     // This triggers the check and celebration scale.
-    var stars = prevStars < City.NumStages(difficulty)
+    var newlyCompleted = prevStars < City.NumStages(difficulty)
                 && team.IsComplete(City, difficulty);
 
     if (fadeIn)
@@ -203,7 +203,7 @@ public class StageMarker : MonoBehaviour
                      .OnStart(() => SetButtonState(state, 0.5f));
       }
     }
-    else if (stars)
+    else if (newlyCompleted)
     {
       SetButtonState(state, 2);
 
