@@ -44,7 +44,7 @@ public class UiHeader : MonoBehaviour {
             var level = TeamLevels.LevelForTotalExp(Mathf.FloorToInt(total));
             var currentLevelExp = total - TeamLevels.TotalExpRequiredForLevel(level);
             var expRequiredForCurrentLevel = TeamLevels.Get(level).ExpRequired;
-            _expBar.Set(((float)currentLevelExp) / ((float)expRequiredForCurrentLevel));
+            _expBar.Set(currentLevelExp / expRequiredForCurrentLevel);
         }).AddTo(this);
         team.OnCashChangedSlowFlow.Subscribe(cash => _cashAmount.text = cash.ToString()).AddTo(this);
         team.OnGoldChangedSlowFlow.Subscribe(gold => _goldAmount.text = gold.ToString()).AddTo(this);
