@@ -48,7 +48,7 @@ public class MapCamera : MonoBehaviour {
             // region, giving a wipe effect.
             var cameraTargetPos = transform.localPosition.X(focusMode == MapCameraFocusModeEnum.MoveLeft ? -300f : 300f);
             var itermediatePosition2 = transform.localPosition.X(focusMode == MapCameraFocusModeEnum.MoveLeft ? 300f : -300f);
-            var seq = DOTween.Sequence().Append(transform.DOLocalMove(cameraTargetPos, time / 2).SetEase(Ease.InCubic)).AppendCallback(() =>
+            DOTween.Sequence().Append(transform.DOLocalMove(cameraTargetPos, time / 2).SetEase(Ease.InCubic)).AppendCallback(() =>
             {
                 transform.localPosition = itermediatePosition2;
                 transform.DOLocalMove(CameraPosition(region,region.Bounds.center), time / 3);

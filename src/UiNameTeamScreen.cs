@@ -37,14 +37,12 @@ public class UiNameTeamScreen : UiScreen
         ActivateScreen(TransitionIn.FromRight);
         TransitionInFromRight();
 
-        var result = _button.OnClickAsObservable()
+        return _button.OnClickAsObservable()
              .Do(_ =>
                  {
                      DeactivateScreen(TransitionOut.ToRight);
                      TransitionOutToLeft();
                  })
              .Select(_ => _teamNameInput.text.Trim());
-
-        return result;
     }
 }
