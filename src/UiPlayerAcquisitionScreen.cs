@@ -39,10 +39,10 @@ public class UiPlayerAcquisitionScreen : UiScreen {
         } else {
             _claimViaAdButton.OnClickAsObservable().Do(_ => {
                 Analytics.LogEvent("PlayerClaimAd", newCharacter.ToString());
-            }).SelectMany(_ => AdManager.Inst.ShowAd("PlayerClaimAd")).Delay(System.TimeSpan.FromSeconds(0.5), SchedulerUnity.MainThread).Do(adResult => {
+            }).SelectMany(_ => AdManager.Inst.ShowAd("PlayerClaimAd")).Delay(System.TimeSpan.FromSeconds(0.5), Scheduler.MainThread).Do(adResult => {
                 Analytics.LogEvent("PlayerClaimAdResult", adResult.ToString());
                 _check.Activate(_claimViaAdButton.transform.position);
-            }).Delay(System.TimeSpan.FromSeconds(1.0), SchedulerUnity.MainThread).Subscribe(_ => {
+            }).Delay(System.TimeSpan.FromSeconds(1.0), Scheduler.MainThread).Subscribe(_ => {
                 // OnDeactivate fires once the slide-out transition completes.
                 DeactivateScreen(TransitionOut.ToLeft).ObserveCompletion(_onDeactivate);
             }).AddTo(_disposable);

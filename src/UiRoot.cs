@@ -89,7 +89,7 @@ public class UiRoot : MonoBehaviour {
         var team = TeamManager.Selected;
         // Each popup waits for one pacing signal: a popup screen closing, or the single tick 1.5
         // seconds after start that lets the first popup through.
-        var playerAddedStreamSlowFlow = _playerAcquisitionScreen.OnDeactivate.Merge(_teamLevelUpScreen.OnDeactivate).Merge(Observable.Return(Unit.Default).Delay(TimeSpan.FromSeconds(1.5), SchedulerUnity.MainThread));
+        var playerAddedStreamSlowFlow = _playerAcquisitionScreen.OnDeactivate.Merge(_teamLevelUpScreen.OnDeactivate).Merge(Observable.Return(Unit.Default).Delay(TimeSpan.FromSeconds(1.5), Scheduler.MainThread));
         // Zip pairs every player-added or level-up event with one pacing signal, so popups queue
         // and show one at a time instead of stacking.
         team.OnPlayerAdded          .Select(p           => Tuple.Create(p, (TeamLevelUpEvent)null))

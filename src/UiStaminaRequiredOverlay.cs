@@ -33,7 +33,7 @@ public class UiStaminaRequiredOverlay : UiScreen {
    
         // StartWith(0) fills the countdown right away, instead of leaving it blank for the first
         // second.
-        Observable.Interval(System.TimeSpan.FromSeconds(1), SchedulerUnity.MainThread).StartWith(0L)
+        Observable.Interval(System.TimeSpan.FromSeconds(1), Scheduler.MainThread).StartWith(0L)
             .Subscribe(_ => _timeUntilRefresh.text = Str.ToStringHhMmSs(team.TimeUntilReset))
             .AddTo(_disposable);
 

@@ -106,12 +106,12 @@ public class UiTeamLevelUpScreen : UiScreen {
         _claimViaAdButton.OnClickAsObservable()
             .Do(_ => Analytics.LogEvent("TeamLevelClaimAd", level.Level.ToString()))
             .SelectMany(_ => AdManager.Inst.ShowAd("TeamLevelClaimAd"))
-            .Delay(System.TimeSpan.FromSeconds(0.5), SchedulerUnity.MainThread)
+            .Delay(System.TimeSpan.FromSeconds(0.5), Scheduler.MainThread)
             .Do(adResult => {
                 Analytics.LogEvent("TeamLevelClaimAdResult", adResult.ToString());
                 _check.Activate(_claimViaAdButton.transform.position);
             })
-            .Delay(System.TimeSpan.FromSeconds(1), SchedulerUnity.MainThread)
+            .Delay(System.TimeSpan.FromSeconds(1), Scheduler.MainThread)
             .Subscribe(_ => {
                 // The screen closes whatever AdResult came back.
                 DeactivateScreen(TransitionOut.ToLeft).ObserveCompletion(_onDeactivate);

@@ -35,7 +35,7 @@ public class UiTutorialOverlay : MonoBehaviour {
         _disposable = this.DisposeThenCreate(_disposable);
         // The overlay and arrows follow the target every frame, since the target may move or
         // resize while the tutorial is shown.
-        ObservableUnity.EveryUpdate()
+        Observable.EveryUpdate()
             .Subscribe(_ => {
                 _buttonOverlay.transform.position = target.transform.position;
                 _buttonOverlay.rectTransform.sizeDelta = target.rectTransform.rect.size;

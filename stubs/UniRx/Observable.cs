@@ -85,9 +85,4 @@ namespace UniRx
       return Rx.Delay(source, dueTime, MainThreadScheduler.Of(scheduler));
     }
   }
-
-  public static class ObservableUnity
-  {
-    public static IObservable<long> EveryUpdate() { return Observable.EveryUpdate(); }
-  }
 }
