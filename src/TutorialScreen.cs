@@ -50,7 +50,7 @@ public class TutorialScreen : MonoBehaviour
       .SelectMany(_ => Match.Inst.OnAfterLinedUp.Take(1))
       .SelectMany(_ =>
       {
-        var viking = Team.Offense.Player(FormationSingleBack_7.Qb);
+        var quarterback = Team.Offense.Player(FormationSingleBack_7.Qb);
         var waypoints = new List<Vector2>{
           new Vector2(-2, 1),
           new Vector2(-2, 2),
@@ -73,15 +73,15 @@ public class TutorialScreen : MonoBehaviour
           new Vector3(0, 2),
           new Vector3(0, 2)
         };
-        return ForceDrawRouteRelative(viking, waypoints, "Draw Your Run");
+        return ForceDrawRouteRelative(quarterback, waypoints, "Draw Your Run");
       })
 
         .Do(_ => Analytics.LogEvent("Tutorial", "1", "DrawRunComplete"))
 
       .Select(_ => {
-        var viking = Team.Offense.Player(PlayerCategory.Quarterback);
+        var quarterback = Team.Offense.Player(PlayerCategory.Quarterback);
         Match.Inst.ResumeForTutorial();
-        return _overlays.FlyIn("Tap to snap", viking.transform.position);
+        return _overlays.FlyIn("Tap to snap", quarterback.transform.position);
       })
 
       .SelectMany(hikeOverlay => Match.Inst.OnAfterHike.Select(_ => hikeOverlay).Take(1))
@@ -116,15 +116,15 @@ public class TutorialScreen : MonoBehaviour
         .Do(_ => Analytics.LogEvent("Tutorial", "2", "HikeComplete"))
 
       .Do(_ => {
-        var viking = Team.Offense.Player(PlayerCategory.Quarterback);
-        _overlays.DrawCheck(viking.transform.position);
+        var quarterback = Team.Offense.Player(PlayerCategory.Quarterback);
+        _overlays.DrawCheck(quarterback.transform.position);
         _hudRoot.HideInfoText();
 
         _hudRoot.ShowInfoText("Get moving! Draw your <color=em>QB</color>'s run.");
         // A route change before the play ends earns a check mark. If the play ends first, it maps
         // to null and is filtered out after Take(1), so no check is drawn. AddTo ties the
         // subscription to the quarterback's lifetime.
-        viking.GetComponent<PlayerRoute>()
+        quarterback.GetComponent<PlayerRoute>()
           .OnAfterTargetChange
           .Select(pos => (Vector3?)pos)
           .Merge(Match.Inst.OnBeforePlayEnd.Select(_2 => default(Vector3?)))
@@ -133,7 +133,7 @@ public class TutorialScreen : MonoBehaviour
           .Subscribe(pos => {
             _overlays.DrawCheck(pos.Value);
             _hudRoot.HideInfoText();
-          }).AddTo(viking);
+          }).AddTo(quarterback);
       })
 
       .SelectMany(
@@ -210,9 +210,9 @@ public class TutorialScreen : MonoBehaviour
         .Do(_ => Analytics.LogEvent("Tutorial", "3", "DrawRunComplete"))
 
       .Select(_ => {
-        var viking = Team.Offense.Player(PlayerCategory.Quarterback);
+        var quarterback = Team.Offense.Player(PlayerCategory.Quarterback);
         Match.Inst.ResumeForTutorial();
-        return _overlays.FlyIn("Tap to snap", viking.transform.position);
+        return _overlays.FlyIn("Tap to snap", quarterback.transform.position);
       })
 
       .SelectMany(hikeOverlay => Match.Inst.OnAfterHike.Select(_ => hikeOverlay).Take(1))
@@ -241,10 +241,10 @@ public class TutorialScreen : MonoBehaviour
       .Where(hasReachedPoint => hasReachedPoint)
       .Do(_ => Time.timeScale = 0.1f)
       .SelectMany(_ => {
-        var viking = Team.Offense.Player(FormationSingleBack_7.Qb);
+        var quarterback = Team.Offense.Player(FormationSingleBack_7.Qb);
         // The cut prompt shows with no initial delay and stops after 2 loops. Ending with
         // MaxLoopsReached still passes the filter below, just like Success.
-        return ForceDrawRouteRelative(viking, new List<Vector2>{new Vector2(10, 4)}, "Make a Cut", 0f, canceller: Match.Inst.OnBeforePlayEnd.AsUnitObservable(), maxRepeats: 2, maxDistance: 6f);
+        return ForceDrawRouteRelative(quarterback, new List<Vector2>{new Vector2(10, 4)}, "Make a Cut", 0f, canceller: Match.Inst.OnBeforePlayEnd.AsUnitObservable(), maxRepeats: 2, maxDistance: 6f);
       })
       .Do(result => {
         if(result == TutorialDrawRouteResult.Cancelled)
@@ -288,8 +288,8 @@ public class TutorialScreen : MonoBehaviour
       })
 
       .SelectMany(attempt => {
-        var viking = Team.Offense.Player(FormationSingleBack_7.C);
-        return ForceDrawRouteRelative(viking, new List<Vector2>{new Vector2(-8f, 10f)}, "Draw Your Block")
+        var center = Team.Offense.Player(FormationSingleBack_7.C);
+        return ForceDrawRouteRelative(center, new List<Vector2>{new Vector2(-8f, 10f)}, "Draw Your Block")
             .Do(_ => {
                 _hudRoot.ShowInfoText("<color=em>Hike</color> the ball and <color=em>run</color>.", 500);
                 Team.Offense.Player(PlayerCategory.OffensiveLine).GetComponent<PlayerRoute>().IsSelected = false;
@@ -329,9 +329,9 @@ public class TutorialScreen : MonoBehaviour
           return Observable.Return(Unit.Default);
         }
         else {
-          var viking = Team.Offense.Player(FormationSingleBack_7.C);
+          var center = Team.Offense.Player(FormationSingleBack_7.C);
 
-          return ForceDrawRouteRelative(viking, new List<Vector2>{new Vector2(-8f, 10f)}, "Draw Your Block")
+          return ForceDrawRouteRelative(center, new List<Vector2>{new Vector2(-8f, 10f)}, "Draw Your Block")
               .Do(_ => {
                   _hudRoot.ShowInfoText("<color=em>Hike</color> the ball and <color=em>run</color>.", 500);
                   Team.Offense.Player(PlayerCategory.OffensiveLine).GetComponent<PlayerRoute>().IsSelected = false;
