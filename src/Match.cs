@@ -166,8 +166,8 @@ public class Match : MonoBehaviour
         {
             // The new football is placed at the line of scrimmage; the old one was destroyed in
             // the AfterPlay branch on an earlier frame.
-            var footballFefHandlerInst = this.InstantiateT(_footballTemplate);
-            footballFefHandlerInst.transform.position = new Vector3(0f, Inst.LineOfScrimmage, 0f);
+            var football = this.InstantiateT(_footballTemplate);
+            football.transform.position = new Vector3(0f, Inst.LineOfScrimmage, 0f);
 
             PlayStage = PlayStageEnum.LiningUp;
         }
