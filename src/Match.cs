@@ -471,7 +471,7 @@ public class Match : MonoBehaviour
 
             // Waits 3 seconds of real scheduler time so end effects play; AddTo cancels it if this
             // object is destroyed first.
-            Observable.Timer(TimeSpan.FromSeconds(3), SchedulerUnity.MainThread)
+            Observable.Timer(TimeSpan.FromSeconds(3), Scheduler.MainThread)
                 .Subscribe(_ =>
                     {
                         userTeam.TeamData.RecordStageCompletion(_stage, userTeam.Formation, userTeam.SuccessfulDrives >= userTeam.SuccessfulDrivesRequired, userTeam.LootAcquired);
