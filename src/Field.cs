@@ -1,5 +1,4 @@
 using UnityEngine;
-using EaseTween = DG.Tweening.Ease;
 using LoopType = DG.Tweening.LoopType;
 using Sequence = DG.Tweening.Sequence;
 using UniRx;
@@ -384,24 +383,24 @@ public class Field : MonoBehaviour
     	var lightRenderer = hash.GetChild(0).GetComponent<SpriteRenderer>();
 
     	hash.DOScale(activeHashSize, hashScaleUpTime * timeScaler)
-            .SetEase(EaseTween.InOutSine)
+            .SetEase(Ease.InOutSine)
             .SetDelay(delay);
     	hashRenderer.DOColor(activeHashColor, hashScaleUpTime * timeScaler)
-            .SetEase(EaseTween.InOutSine)
+            .SetEase(Ease.InOutSine)
             .SetDelay(delay);
 
         lightRenderer.DOColor(activeHashLightColor, hashScaleUpTime * timeScaler)
-            .SetEase(EaseTween.InOutSine)
+            .SetEase(Ease.InOutSine)
             .SetDelay(delay);
 
     	hash.DOScale(_inactiveHashSize, hashScaleDownTime * timeScaler)
-            .SetEase(EaseTween.InOutSine)
+            .SetEase(Ease.InOutSine)
             .SetDelay(delay + hashScaleUpTime * timeScaler);
     	hashRenderer.DOColor(_inactiveHashColor, hashScaleDownTime * timeScaler)
-            .SetEase(EaseTween.InOutSine)
+            .SetEase(Ease.InOutSine)
             .SetDelay(delay + hashScaleUpTime * timeScaler);
     	lightRenderer.DOColor(_inactiveHashLightColor, hashScaleDownTime * timeScaler)
-            .SetEase(EaseTween.InOutSine)
+            .SetEase(Ease.InOutSine)
             .SetDelay(delay + hashScaleUpTime * timeScaler);
     }
 
