@@ -227,7 +227,7 @@ public class Football : MonoBehaviour
         // setter.
         player = null;
 
-        float throwDist = Vector2.Distance(expectedTargetPos,(Vector2) this._startPos); 
+        float throwDist = Vector2.Distance(expectedTargetPos, this._startPos); 
         // Sound tiers depend on predicted distance: over 20 is long, over 12 is medium, and
         // anything else is short.
         if (throwDist > 20) {
@@ -257,8 +257,8 @@ public class Football : MonoBehaviour
         // Both values are the same. The number of bounces is the loop count while i is below
         // totalTime, so a 2.5 second pass gives one bounce and a pass under 2.5 seconds still
         // gives one, because i starts at 0.
-        float totalTime = (float)(_totalPassTime / 2.5f);
-        float bounceUnitTime = (float)(_totalPassTime / 2.5f);
+        float totalTime = _totalPassTime / 2.5f;
+        float bounceUnitTime = _totalPassTime / 2.5f;
 		
         float minBounceLength = 0.8f;
         float maxBounceLength = 2f;
@@ -282,7 +282,7 @@ public class Football : MonoBehaviour
 
             float maxAngleRange = length / maxBounceLength * 90f;
             float time = nextUnitTime / 3f;
-            float rand = UnityEngine.Random.Range((float)-maxAngleRange, (float)maxAngleRange);
+            float rand = UnityEngine.Random.Range(-maxAngleRange, maxAngleRange);
             Vector2 newDir = Mathq.RotationZ(rand) * previousDir;
             float spin = 5 * rand * UnityEngine.Random.Range(1f, 3f);
 

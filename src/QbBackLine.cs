@@ -37,7 +37,7 @@ public class QbBackLine : MonoBehaviour {
 		// Tweens only hashes near the hit, from pivot-3 up to pivot+2; nearer hashes grow more,
 		// following the inverse square root of distance, floored at 1.
 		int pivotHash = Mathf.FloorToInt((pos.x - StartPosX) / _spaceBetweenHashes);
-		for (int i = (int)Mathf.Max(0, pivotHash - 3); i < Mathf.Min(NumHashes, pivotHash + 3); ++i) {
+		for (int i = Mathf.Max(0, pivotHash - 3); i < Mathf.Min(NumHashes, pivotHash + 3); ++i) {
 			TweenEnlargeHash(Hashes[i], 6f / Mathf.Pow(Mathf.Max(1f, Vector2.Distance(Hashes[i].transform.position, pos)), 0.5f));
 		}
 	}
