@@ -27,7 +27,7 @@ public class QbBackLine : MonoBehaviour {
 	/// <summary>
 	/// 160/3 is about 53.3; dividing by a 3-unit spacing gives 17 hashes.
 	/// </summary>
-	float NumHashes { get { return Mathf.FloorToInt(160f / 3f / _spaceBetweenHashes); } }
+	float NumHashes { get { return Mathf.FloorToInt(Field.FIELD_WIDTH / _spaceBetweenHashes); } }
 	/// <summary>
 	/// Centres the row on x = 0 using float division: -8.5 * 3 = -25.5.
 	/// </summary>
