@@ -45,7 +45,7 @@ public class TutorialScreen : MonoBehaviour
   {
     return ObservePlayStarts()
       .Do(_ => Analytics.LogEvent("Tutorial", "1", "Launch"))
-      .Do(_ => Team.Defense.TeamData.Player(FormationEnum.ThreeFour_Seven, 3).FormationPositionOffset = new Vector2(-10f, -15f))
+      .Do(_ => Team.Defense.TeamData.Player(FormationEnum.ThreeFour_Seven, (int)Formation34_7.CbWeakSide).FormationPositionOffset = new Vector2(-10f, -15f))
 
       .SelectMany(_ => Match.Inst.OnAfterLinedUp.Take(1))
       .SelectMany(_ =>
@@ -97,7 +97,7 @@ public class TutorialScreen : MonoBehaviour
         .Do(result => Analytics.LogEvent("Tutorial", "1", "End_" + result))
         .Where(result => result == PlayEndReasonEnum.Touchdown))
 
-        .Do(_ => Team.Defense.TeamData.Player(FormationEnum.ThreeFour_Seven, 3).FormationPositionOffset = Vector2.zero)
+        .Do(_ => Team.Defense.TeamData.Player(FormationEnum.ThreeFour_Seven, (int)Formation34_7.CbWeakSide).FormationPositionOffset = Vector2.zero)
       .Take(1)
       .AsUnitObservable();
   }
@@ -196,7 +196,7 @@ public class TutorialScreen : MonoBehaviour
         if(attempt == 1) {
           var player = PlayerData.Create(Team.Defense.TeamData, Character.Grunt, PromotionLevel.Bronze, 2, new Vector2(4f, -13f));
           player.PositionInFormation(FormationEnum.ThreeFour_Seven, (int)starterPosition);
-          Team.Defense.TeamData.Player(FormationEnum.ThreeFour_Seven, 1).PositionInFormation(FormationEnum.ThreeFour_Seven, 7);
+          Team.Defense.TeamData.Player(FormationEnum.ThreeFour_Seven, (int)Formation34_7.Nt).PositionInFormation(FormationEnum.ThreeFour_Seven, (int)Formation34_7.Bench);
           Team.Defense.TeamData.AddPlayer(player);
         }
       })
@@ -274,7 +274,7 @@ public class TutorialScreen : MonoBehaviour
           // player already there moves to slot 7.
           var player = PlayerData.Create(Team.Defense.TeamData, Character.RookieRB, PromotionLevel.Bronze, 2, new Vector2());
           player.PositionInFormation(FormationEnum.ThreeFour_Seven, (int)starterPosition);
-          Team.Defense.TeamData.Player(FormationEnum.ThreeFour_Seven, (int)starterPosition).PositionInFormation(FormationEnum.ThreeFour_Seven, 7);
+          Team.Defense.TeamData.Player(FormationEnum.ThreeFour_Seven, (int)starterPosition).PositionInFormation(FormationEnum.ThreeFour_Seven, (int)Formation34_7.Bench);
           Team.Defense.TeamData.AddPlayer(player);
         }
       })
