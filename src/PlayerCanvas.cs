@@ -79,7 +79,7 @@ public class PlayerCanvas : MonoBehaviour {
     text.text = value;
     // Starts fully transparent so the fade-in is visible.
     text.color = color.A(0f);
-    var s = DOTween.Sequence()
+    DOTween.Sequence()
       .Append(text.transform.DOLocalMoveY(3.0f, 1.5f))
       .Insert(0f, text.DOFade(1f, 0.1f))
       .Insert(1f, text.DOFade(0f, 0.5f))
