@@ -166,8 +166,8 @@ public class Match : MonoBehaviour
         {
             // The new football is placed at the line of scrimmage; the old one was destroyed in
             // the AfterPlay branch on an earlier frame.
-            var footballFefHandlerInst = this.InstantiateT(_footballTemplate);
-            footballFefHandlerInst.transform.position = new Vector3(0f, Inst.LineOfScrimmage, 0f);
+            var football = this.InstantiateT(_footballTemplate);
+            football.transform.position = new Vector3(0f, Inst.LineOfScrimmage, 0f);
 
             PlayStage = PlayStageEnum.LiningUp;
         }
@@ -471,7 +471,7 @@ public class Match : MonoBehaviour
 
             // Waits 3 seconds of real scheduler time so end effects play; AddTo cancels it if this
             // object is destroyed first.
-            Observable.Timer(TimeSpan.FromSeconds(3), SchedulerUnity.MainThread)
+            Observable.Timer(TimeSpan.FromSeconds(3), Scheduler.MainThread)
                 .Subscribe(_ =>
                     {
                         userTeam.TeamData.RecordStageCompletion(_stage, userTeam.Formation, userTeam.SuccessfulDrives >= userTeam.SuccessfulDrivesRequired, userTeam.LootAcquired);
