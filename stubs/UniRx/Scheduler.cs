@@ -12,11 +12,6 @@ namespace UniRx
     public static IScheduler MainThread { get { return MainThreadScheduler.Current; } }
   }
 
-  public static class SchedulerUnity
-  {
-    public static IScheduler MainThread { get { return MainThreadScheduler.Current; } }
-  }
-
   // Runs due work when the frame loop raises EngineLoop.RxTick (no threads, no wall clock); Frame is EveryUpdate's tick.
   internal sealed class MainThreadScheduler : HistoricalScheduler, IScheduler
   {
