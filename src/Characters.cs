@@ -11,7 +11,7 @@ public static class Characters
 	{
 		_data = new Dictionary<Character, CharacterData>();
 		// Trailing five numbers are card counts per star level; a value of 0 or less becomes null.
-		AddRow(Character.InventoryCharacterStart,	"Rocket", 	    PlayerCategory.Quarterback, 		4000,		1,		0.6f,			1,			0.6f,		2,		1f,		1, 20, 30, 40, 50, true);
+		AddRow(Character.RookieQB,	"Rocket", 	    PlayerCategory.Quarterback, 		4000,		1,		0.6f,			1,			0.6f,		2,		1f,		1, 20, 30, 40, 50, true);
 		AddRow(Character.RookieRB, "Jukebox", 	    PlayerCategory.RunningBack, 		4000,		1,		1.3f,			1,			2f,		2,		1.7f,		1, 20, 30, 40, 50, true);
 		AddRow(Character.RookieWR, "Lazer",    	    PlayerCategory.WideReceiver, 		4000,		1,		2f,				1,			1.2f,		1,		2f,			1, 20, 30, 40, 50, true);
 		AddRow(Character.RookieOL, "Crusher",       PlayerCategory.OffensiveLine,       4000, 		12,       2,        12,         1.7f,         3,         1f,        1, 20, 30, 40, 50, true);
@@ -22,15 +22,15 @@ public static class Characters
 
 		// Six gear slots per character and promotion level; AssertAllPromotionLevelItemsPlaced
 		// checks each slot is set and obtainable.
-		PlayerPromotionLevels.Register(Character.InventoryCharacterStart, PromotionLevel.Bronze, Gear.PassingDrillBronze, Gear.ThreeConeDrillBronze, Gear.PassingDrillBronze, Gear.PassingDrillBronze, Gear.InventoryGearStart, Gear.InventoryGearStart);
-		PlayerPromotionLevels.Register(Character.InventoryCharacterStart, PromotionLevel.Bronze2, Gear.PassingDrillBronze, Gear.ThreeConeDrillSilver, Gear.PassingDrillBronze, Gear.PassingDrillSilver, Gear.InventoryGearStart, Gear.ShoesSilver);
+		PlayerPromotionLevels.Register(Character.RookieQB, PromotionLevel.Bronze, Gear.PassingDrillBronze, Gear.ThreeConeDrillBronze, Gear.PassingDrillBronze, Gear.PassingDrillBronze, Gear.ShoesBronze, Gear.ShoesBronze);
+		PlayerPromotionLevels.Register(Character.RookieQB, PromotionLevel.Bronze2, Gear.PassingDrillBronze, Gear.ThreeConeDrillSilver, Gear.PassingDrillBronze, Gear.PassingDrillSilver, Gear.ShoesBronze, Gear.ShoesSilver);
 
-		PlayerPromotionLevels.Register(Character.RookieOL, PromotionLevel.Bronze, Gear.BenchTrainingBronze, Gear.BenchTrainingBronze, Gear.SledPushBronze, Gear.ThreeConeDrillBronze, Gear.InventoryGearStart, Gear.TirePullBronze);
+		PlayerPromotionLevels.Register(Character.RookieOL, PromotionLevel.Bronze, Gear.BenchTrainingBronze, Gear.BenchTrainingBronze, Gear.SledPushBronze, Gear.ThreeConeDrillBronze, Gear.ShoesBronze, Gear.TirePullBronze);
 		PlayerPromotionLevels.Register(Character.RookieOL, PromotionLevel.Bronze2, Gear.BenchTrainingBronze, Gear.BenchTrainingSilver, Gear.SledPushSilver, Gear.ThreeConeDrillBronze, Gear.ShoesSilver, Gear.TirePullSilver);
 
-		PlayerPromotionLevels.Register(Character.RookieOL2, PromotionLevel.Bronze, Gear.BenchTrainingBronze, Gear.BenchTrainingBronze, Gear.SledPushBronze, Gear.ThreeConeDrillBronze, Gear.InventoryGearStart, Gear.TirePullBronze);
+		PlayerPromotionLevels.Register(Character.RookieOL2, PromotionLevel.Bronze, Gear.BenchTrainingBronze, Gear.BenchTrainingBronze, Gear.SledPushBronze, Gear.ThreeConeDrillBronze, Gear.ShoesBronze, Gear.TirePullBronze);
 		PlayerPromotionLevels.Register(Character.RookieOL2, PromotionLevel.Bronze2, Gear.BenchTrainingBronze, Gear.BenchTrainingBronze, Gear.SledPushSilver, Gear.ThreeConeDrillBronze, Gear.ShoesSilver, Gear.TirePullSilver);
-		PlayerPromotionLevels.Register(Character.RookieOL3, PromotionLevel.Bronze, Gear.BenchTrainingBronze, Gear.BenchTrainingBronze, Gear.SledPushBronze, Gear.ThreeConeDrillBronze, Gear.InventoryGearStart, Gear.TirePullBronze);
+		PlayerPromotionLevels.Register(Character.RookieOL3, PromotionLevel.Bronze, Gear.BenchTrainingBronze, Gear.BenchTrainingBronze, Gear.SledPushBronze, Gear.ThreeConeDrillBronze, Gear.ShoesBronze, Gear.TirePullBronze);
 		PlayerPromotionLevels.Register(Character.RookieOL3, PromotionLevel.Bronze2, Gear.BenchTrainingSilver, Gear.BenchTrainingSilver, Gear.SledPushSilver, Gear.ThreeConeDrillSilver, Gear.ShoesSilver, Gear.TirePullSilver);
 
 		PlayerPromotionLevels.Register(Character.RookieWR, PromotionLevel.Bronze, Gear.CatchRepsBronze, Gear.CatchRepsBronze, Gear.BenchTrainingBronze, Gear.BenchTrainingBronze, Gear.ThreeConeDrillBronze, Gear.LadderDrillBronze);
@@ -39,11 +39,11 @@ public static class Characters
 		PlayerPromotionLevels.Register(Character.RookieTE, PromotionLevel.Bronze, Gear.CatchRepsBronze, Gear.CatchRepsBronze, Gear.BenchTrainingBronze, Gear.BenchTrainingBronze, Gear.ThreeConeDrillBronze, Gear.SledPushBronze);
 		PlayerPromotionLevels.Register(Character.RookieTE, PromotionLevel.Bronze2, Gear.CatchRepsBronze, Gear.CatchRepsSilver, Gear.BenchTrainingSilver, Gear.BenchTrainingBronze, Gear.ThreeConeDrillSilver, Gear.SledPushSilver);
 
-		PlayerPromotionLevels.Register(Character.RookieRB, PromotionLevel.Bronze, Gear.CatchRepsBronze, Gear.BenchTrainingBronze, Gear.ThreeConeDrillBronze, Gear.LadderDrillBronze, Gear.InventoryGearStart, Gear.InventoryGearStart);
-		PlayerPromotionLevels.Register(Character.RookieRB, PromotionLevel.Bronze2, Gear.CatchRepsSilver, Gear.BenchTrainingBronze, Gear.ThreeConeDrillSilver, Gear.LadderDrillSilver, Gear.InventoryGearStart, Gear.ShoesSilver);
+		PlayerPromotionLevels.Register(Character.RookieRB, PromotionLevel.Bronze, Gear.CatchRepsBronze, Gear.BenchTrainingBronze, Gear.ThreeConeDrillBronze, Gear.LadderDrillBronze, Gear.ShoesBronze, Gear.ShoesBronze);
+		PlayerPromotionLevels.Register(Character.RookieRB, PromotionLevel.Bronze2, Gear.CatchRepsSilver, Gear.BenchTrainingBronze, Gear.ThreeConeDrillSilver, Gear.LadderDrillSilver, Gear.ShoesBronze, Gear.ShoesSilver);
 
-		PlayerPromotionLevels.Register(Character.Grunt, PromotionLevel.Bronze, Gear.CatchRepsBronze, Gear.BenchTrainingBronze, Gear.ThreeConeDrillBronze, Gear.LadderDrillBronze, Gear.InventoryGearStart, Gear.InventoryGearStart);
-		PlayerPromotionLevels.Register(Character.Grunt, PromotionLevel.Bronze2, Gear.CatchRepsSilver, Gear.BenchTrainingSilver, Gear.ThreeConeDrillSilver, Gear.LadderDrillBronze, Gear.ShoesSilver, Gear.InventoryGearStart);
+		PlayerPromotionLevels.Register(Character.Grunt, PromotionLevel.Bronze, Gear.CatchRepsBronze, Gear.BenchTrainingBronze, Gear.ThreeConeDrillBronze, Gear.LadderDrillBronze, Gear.ShoesBronze, Gear.ShoesBronze);
+		PlayerPromotionLevels.Register(Character.Grunt, PromotionLevel.Bronze2, Gear.CatchRepsSilver, Gear.BenchTrainingSilver, Gear.ThreeConeDrillSilver, Gear.LadderDrillBronze, Gear.ShoesSilver, Gear.ShoesBronze);
 	}
 
 	private static void AddRow(Character id, string name, PlayerCategory category, int cardWorth, int strengthBase, float strengthGrowth, int agilityBase, float agilityGrowth, int speedBase, float speedGrowth, int ev1, int ev2, int ev3, int ev4, int ev5, bool hasGlowOnDefense)

@@ -13,7 +13,7 @@ public static class ConsumableItems
 		// An EXP amount of 0 is stored as null, marking a non-booster.
 		AddRow(Consumable.Ticket, "Ticket", 100, InventoryItemTier.Silver, 0);
 		AddRow(Consumable.CashBronze, "Ticket", 2000, InventoryItemTier.Bronze, 0);	
-		AddRow(Consumable.InventoryConsumableStart, "Game Film", 2000, InventoryItemTier.Bronze, 50);
+		AddRow(Consumable.ExpBronze, "Game Film", 2000, InventoryItemTier.Bronze, 50);
 		AddRow(Consumable.ExpSilver, "Game Film", 2000, InventoryItemTier.Silver, 250);
 		AddRow(Consumable.ExpGold, "Game Film", 2000, InventoryItemTier.Gold, 1000);
 	}

@@ -9,7 +9,7 @@ public static class GearItems {
     // Sized for exactly 18 rows; a Gear value added beyond 1017 would index past the end and
     // throw.
     _data = new GearItemData[18];
-    AddRow(Gear.InventoryGearStart, "Shoes", 300, 1, Bronze, Agility(2), NoBoost, NoBoost);
+    AddRow(Gear.ShoesBronze, "Shoes", 300, 1, Bronze, Agility(2), NoBoost, NoBoost);
     AddRow(Gear.BenchTrainingBronze, "Bench Training", 300, 2, Bronze, Strength(2), NoBoost, NoBoost);
     AddRow(Gear.LadderDrillBronze, "Ladder Drill", 300, 1, Bronze, Agility(3), NoBoost, NoBoost);
     AddRow(Gear.ThreeConeDrillBronze, "Three Cone Drill", 300, 2, Bronze, Agility(2), NoBoost, NoBoost);

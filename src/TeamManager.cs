@@ -130,7 +130,7 @@ public static class TeamManager {
 		newTeam.AddPlayer (PlayerData.Create (newTeam, Character.RookieOL));
 		newTeam.AllPlayers.Last ().PositionInFormation (FormationEnum.SingleBack_Seven, 1);
 
-		newTeam.AddPlayer (PlayerData.Create (newTeam, Character.InventoryCharacterStart));
+		newTeam.AddPlayer (PlayerData.Create (newTeam, Character.RookieQB));
 		newTeam.AllPlayers.Last ().PositionInFormation (FormationEnum.SingleBack_Seven, 5);
 
 		Selected = newTeam;
