@@ -45,7 +45,7 @@ public static class GearItems {
     }
     // Gear values are assumed to start at 1000, so Gear 1000 maps to slot 0 and Gear 1017 to slot
     // 17. A second row for the same gear overwrites the first.
-    _data[(int)gear - 1000] = new GearItemData(gear, name, worth, minPlayerLevel, tier, boosts.ToArray());
+    _data[(int)gear - (int)Gear.InventoryGearStart] = new GearItemData(gear, name, worth, minPlayerLevel, tier, boosts.ToArray());
   }
   static PlayerAbilityBoost Agility(int amount) { return new PlayerAbilityBoost(PlayerAbility.Agility, amount); }
   static PlayerAbilityBoost Strength(int amount) { return new PlayerAbilityBoost(PlayerAbility.Strength, amount); }
@@ -55,14 +55,14 @@ public static class GearItems {
   static InventoryItemTier Gold { get { return InventoryItemTier.Gold; } }
   static InventoryItemTier Platinum { get { return InventoryItemTier.Platinum; } }
   static PlayerAbilityBoost? NoBoost { get { return null; } }
-  public static void RegisterIcon(Gear gear, Sprite sprite) { _data[(int)gear - 1000].SetIcon(sprite); }
+  public static void RegisterIcon(Gear gear, Sprite sprite) { _data[(int)gear - (int)Gear.InventoryGearStart].SetIcon(sprite); }
   /// <summary>
   /// Checks every slot, so a gear with no row or no registered icon fails at startup instead of
   /// when shown.
   /// </summary>
   public static void AssertAllSpritesRegistered() {
     for (int i = 0; i < _data.Length; i++) {
-      var gear = (Gear)(i + 1000);
+      var gear = (Gear)(i + (int)Gear.InventoryGearStart);
       if (_data[i] == null) {
         throw new UnityException("gear missing data " + gear);
       }
@@ -75,6 +75,6 @@ public static class GearItems {
   /// Returns null for a gear with no row; throws for a value outside 1000 to 1017.
   /// </summary>
   public static GearItemData Get(Gear gear) {
-    return _data[(int)gear - 1000];
+    return _data[(int)gear - (int)Gear.InventoryGearStart];
   }
 }

@@ -90,10 +90,10 @@ public static class PlayerPromotionLevels {
     public static void Register(Character character, PromotionLevel promotionLevel, Gear g0, Gear g1, Gear g2, Gear g3, Gear g4, Gear g5) {
         // Slot 0 marks a level as registered; a second registration for the same character and
         // level throws instead of overwriting.
-        if (_data[(int)character - 5000, (int) promotionLevel, 0] != Gear.None) {
+        if (_data[(int)character - (int)Character.InventoryCharacterStart, (int) promotionLevel, 0] != Gear.None) {
             throw new UnityException("already registered promotion level for " + character + " " + promotionLevel);
         }
-        int charInd = (int) character - 5000;
+        int charInd = (int) character - (int)Character.InventoryCharacterStart;
         int plInd = (int) promotionLevel;
         _data[charInd, plInd, 0] = g0;
         _data[charInd, plInd, 1] = g1;
@@ -104,7 +104,7 @@ public static class PlayerPromotionLevels {
     }
 
     public static Gear Get(Character character, PromotionLevel promotionLevel, int slot) {
-        return _data[(int)character - 5000, (int)promotionLevel, slot];
+        return _data[(int)character - (int)Character.InventoryCharacterStart, (int)promotionLevel, slot];
     }
 
     public static GearItemData GetData(Character character, PromotionLevel promotionLevel, int slot) {
@@ -143,7 +143,7 @@ public static class PlayerPromotionLevels {
     /// </summary>
     public static void Validate() {
         for (int ci = 0; ci < 8; ci++) {
-            Character character = (Character)(5000 + ci);
+            Character character = (Character)((int)Character.InventoryCharacterStart + ci);
             for (int pli = 0; pli <= (int)MaxPromotionLevel; pli++) {
                 PromotionLevel promotionLevel = (PromotionLevel)pli;
                 for (int slot = 0; slot < SlotCount; slot++) {
