@@ -128,10 +128,10 @@ public static class TeamManager {
 		var newTeam = TeamData.CreateEmpty ();
 
 		newTeam.AddPlayer (PlayerData.Create (newTeam, Character.RookieOL));
-		newTeam.AllPlayers.Last ().PositionInFormation (FormationEnum.SingleBack_Seven, 1);
+		newTeam.AllPlayers.Last ().PositionInFormation (FormationEnum.SingleBack_Seven, (int)FormationSingleBack_7.C);
 
 		newTeam.AddPlayer (PlayerData.Create (newTeam, Character.RookieQB));
-		newTeam.AllPlayers.Last ().PositionInFormation (FormationEnum.SingleBack_Seven, 5);
+		newTeam.AllPlayers.Last ().PositionInFormation (FormationEnum.SingleBack_Seven, (int)FormationSingleBack_7.Qb);
 
 		Selected = newTeam;
 	}
