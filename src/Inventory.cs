@@ -116,8 +116,8 @@ public class Inventory {
     return Quantity(new InventoryItem(gear));
   }
 
-  public bool Contains(Consumable g) {
-    return Contains(new InventoryItem(g));
+  public bool Contains(Consumable consumable) {
+    return Contains(new InventoryItem(consumable));
   }
   public void Remove(Consumable consumable, int quantity = 1) {
     Remove(new InventoryItem(consumable), quantity);
@@ -126,8 +126,8 @@ public class Inventory {
     return Quantity(new InventoryItem(consumable));
   }
 
-  public bool Contains(Character g) {
-    return Contains(new InventoryItem(g));
+  public bool Contains(Character character) {
+    return Contains(new InventoryItem(character));
   }
   public void Remove(Character character, int quantity = 1) {
     Remove(new InventoryItem(character), quantity);
