@@ -194,12 +194,11 @@ public class Launcher : MonoBehaviour {
     var team = TeamManager.Selected;
     team.AutoFillFormations();
     foreach (var p in team.AllPlayers) {
-      var gear = team.Inventory;
       for (int i = 0; i < p.PromotionLevelRequirementsCount; ++i) {
-        if (p.PromotionLevelRequirementState(i, gear) == GearSlotState.Equippable) {
+        if (p.PromotionLevelRequirementState(i, team.Inventory) == GearSlotState.Equippable) {
           // Gear is applied in slot order while the inventory holds it; the player is promoted at
           // most one level per call.
-          p.FulFillPromotionLevelRequirement(i, gear);
+          p.FulFillPromotionLevelRequirement(i, team.Inventory);
           team.HasActivatedGear = true;
         }
       }
