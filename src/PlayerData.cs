@@ -138,9 +138,8 @@ public class PlayerData {
       return OnTotalExpIncreasedSlowFlow.Select (total => {
         var level = PlayerExpLevels.LevelForTotalExp (Mathf.FloorToInt(total));
         float exp = total - level.TotalExpRequired;
-        int exp2 = level.ExpRequired;
         // Progress fraction within the level the animated total falls in, from 0 towards 1.
-        return exp / exp2;
+        return exp / level.ExpRequired;
       });
     }
   }
