@@ -110,7 +110,7 @@ public static class TeamManager {
 		if (format == SaveFormat.Jwt) {
 			d = JWT.JsonWebToken.DecodeToObject<Dictionary<string, object>> (contents, Key (), shouldVerify: true);
 		} else if (format == SaveFormat.PlainText) {
-			d = (Dictionary<string, object>) JWT.JsonWebToken.JsonSerializer.Deserialize <Dictionary<string, object>>(contents);
+			d = JWT.JsonWebToken.JsonSerializer.Deserialize <Dictionary<string, object>>(contents);
 		}
 
 		if (d == null) {
