@@ -110,7 +110,7 @@ public static class TeamManager {
 		if (format == SaveFormat.Jwt) {
 			d = JWT.JsonWebToken.DecodeToObject<Dictionary<string, object>> (contents, Key (), shouldVerify: true);
 		} else if (format == SaveFormat.PlainText) {
-			d = (Dictionary<string, object>) JWT.JsonWebToken.JsonSerializer.Deserialize <Dictionary<string, object>>(contents);
+			d = JWT.JsonWebToken.JsonSerializer.Deserialize <Dictionary<string, object>>(contents);
 		}
 
 		if (d == null) {
@@ -128,10 +128,10 @@ public static class TeamManager {
 		var newTeam = TeamData.CreateEmpty ();
 
 		newTeam.AddPlayer (PlayerData.Create (newTeam, Character.RookieOL));
-		newTeam.AllPlayers.Last ().PositionInFormation (FormationEnum.SingleBack_Seven, 1);
+		newTeam.AllPlayers.Last ().PositionInFormation (FormationEnum.SingleBack_Seven, (int)FormationSingleBack_7.C);
 
-		newTeam.AddPlayer (PlayerData.Create (newTeam, Character.InventoryCharacterStart));
-		newTeam.AllPlayers.Last ().PositionInFormation (FormationEnum.SingleBack_Seven, 5);
+		newTeam.AddPlayer (PlayerData.Create (newTeam, Character.RookieQB));
+		newTeam.AllPlayers.Last ().PositionInFormation (FormationEnum.SingleBack_Seven, (int)FormationSingleBack_7.Qb);
 
 		Selected = newTeam;
 	}
