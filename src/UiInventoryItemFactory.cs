@@ -109,7 +109,7 @@ public class UiInventoryItemFactory : MonoBehaviour
 
     private void RegisterIcons()
     {
-        GearItems.RegisterIcon(Gear.InventoryGearStart, Shoes);
+        GearItems.RegisterIcon(Gear.ShoesBronze, Shoes);
         GearItems.RegisterIcon(Gear.BenchTrainingBronze, BenchTraining);
         GearItems.RegisterIcon(Gear.LadderDrillBronze, LadderDrill);
         GearItems.RegisterIcon(Gear.ThreeConeDrillBronze, ThreeConeDrill);
@@ -133,7 +133,7 @@ public class UiInventoryItemFactory : MonoBehaviour
         // consumable entry must get a sprite here too.
         GearItems.AssertAllSpritesRegistered();
 
-        Characters.RegisterPortrait(Character.InventoryCharacterStart, RookieQB);
+        Characters.RegisterPortrait(Character.RookieQB, RookieQB);
         Characters.RegisterPortrait(Character.RookieRB, RookieRB);
         Characters.RegisterPortrait(Character.RookieWR, RookieWR);
         Characters.RegisterPortrait(Character.RookieOL, RookieOL);
@@ -144,7 +144,7 @@ public class UiInventoryItemFactory : MonoBehaviour
         Characters.AssertAllSpritesRegistered();
 
 
-        ConsumableItems.RegisterIcon(Consumable.InventoryConsumableStart, ExpBronze);
+        ConsumableItems.RegisterIcon(Consumable.ExpBronze, ExpBronze);
         // All experience tiers share the bronze experience sprite; tiers are told apart by
         // TierColor.
         ConsumableItems.RegisterIcon(Consumable.ExpSilver, ExpBronze);

@@ -76,7 +76,7 @@ public class MenuTests : GameTest {
   [Fact]
   public void SellingItemsPaysTheirWorthInCashAndTheLastOneClosesTheDetails() {
     var team = TeamManager.Selected;
-    var item = new InventoryItem(Gear.InventoryGearStart);
+    var item = new InventoryItem(Gear.ShoesBronze);
     team.Inventory.Add(item, 3);
     Build<UiInventoryItemFactory>().gameObject.SetActive(true);
     var details = Build<UiInventoryItemDetails>(null, 3);
