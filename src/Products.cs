@@ -1,6 +1,6 @@
 using System;
 using System.Collections.Generic;
-using MiniJSONV;
+using MiniJSON;
 using UnityEngine;
 using UnityEngine.Purchasing;
 using UniRx;

@@ -11,10 +11,10 @@ internal class SaveDetails{
 
 internal class MiniJsonSerializer:JWT.IJsonSerializer{
 	public string Serialize(object obj){
-		return MiniJSONV.Json.Serialize(obj);
+		return MiniJSON.Json.Serialize(obj);
 	}
 	public T Deserialize<T>(string json){
-		return (T)MiniJSONV.Json.Deserialize(json);
+		return (T)MiniJSON.Json.Deserialize(json);
 	}
 }
 

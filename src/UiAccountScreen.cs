@@ -1,7 +1,7 @@
 using System;
 using UnityEngine;
 using UnityEngine.UI;
-using MiniJSONV;
+using MiniJSON;
 using System.Linq;
 using Heyzap;
 using UniRx;

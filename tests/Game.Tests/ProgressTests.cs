@@ -18,7 +18,7 @@ public class ProgressTests : GameTest {
   }
 
   static string Json(TeamData team) {
-    return MiniJSONV.Json.Serialize(team.Serialize());
+    return MiniJSON.Json.Serialize(team.Serialize());
   }
 
   // A new world holding only what the team rules read (StageManager), with the base team selected.
@@ -44,7 +44,7 @@ public class ProgressTests : GameTest {
     Assert.All(records, r => Assert.Equal(1L, r["S"]));
     Assert.False((bool)saved["HasUnlockedElite"]);
     TeamManager.LoadFromDisk();
-    Assert.Equal(MiniJSONV.Json.Serialize(saved), Json(TeamManager.Selected));
+    Assert.Equal(MiniJSON.Json.Serialize(saved), Json(TeamManager.Selected));
 
     Assert.Equal("menu", Restart("_launchMode=Persisted"));
     Assert.All(Enumerable.Range(0, 4), i => Assert.True(TeamManager.Selected.HasWon(Normal(i))));

@@ -1,6 +1,6 @@
 using System.Collections.Generic;
 using System.Linq;
-using MiniJSONV;
+using MiniJSON;
 using UniRx;
 using UnityEngine;
 using UnityEngine.Purchasing;

@@ -1,4 +1,4 @@
-// Stand-in for MiniJSON (MiniJSONV): MiniJSON's types over System.Text.Json.
+// Stand-in for MiniJSON: MiniJSON's types over System.Text.Json.
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -6,7 +6,7 @@ using System.IO;
 using System.Text.Encodings.Web;
 using System.Text.Json;
 
-namespace MiniJSONV {
+namespace MiniJSON {
   public static class Json {
     // Objects come back as Dictionary<string, object>, arrays as List<object>, integers as long,
     // other numbers as double; bad JSON gives null.
