@@ -54,8 +54,7 @@ public class UiPlayerGear : MonoBehaviour {
         // The index is used directly as a child index, so slot order in the container must match
         // requirement order.
         playerData.OnPromotionLevelRequirementMet.Subscribe(index => {
-            var c = _gearSlotContainer.GetChild(index);
-            var rect = c.GetComponent<RectTransform>();
+            var rect = _gearSlotContainer.GetChild(index).GetComponent<RectTransform>();
             // DOComplete finishes any running punch first, so repeated triggers do not compound
             // the scale.
             rect.DOComplete();
