@@ -287,7 +287,7 @@ public class TutorialScreen : MonoBehaviour
         Team.Offense.Player(PlayerCategory.OffensiveLine).GetComponent<PlayerRoute>().IsSelected = true;
       })
 
-      .SelectMany(attempt => {
+      .SelectMany(_ => {
         var center = Team.Offense.Player(FormationSingleBack_7.C);
         return ForceDrawRouteRelative(center, new List<Vector2>{new Vector2(-8f, 10f)}, "Draw Your Block")
             .Do(_ => {
