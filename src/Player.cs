@@ -1024,7 +1024,7 @@ public class Player: MonoBehaviour
         {
             isFirstMove = false;
 
-            if (HasBall && Field.IsInTagetEndZone(_team, (Vector2)transform.position))
+            if (HasBall && Field.IsInTagetEndZone(_team, transform.position))
             {
                 Match.Inst.EndPlay(PlayEndReasonEnum.Touchdown, transform.position);
 
