@@ -341,7 +341,7 @@ public class PlayerRoute : MonoBehaviour
 			// Indices are clamped so the last dash never reads past the final waypoint.
 			WayPoint lowerWayPoint = _wayPoints[(int)Mathf.Min(floorWaypoint, _wayPoints.Count - 1)];
 			WayPoint greaterWayPoint = _wayPoints[(int)Mathf.Min(floorWaypoint + 1, _wayPoints.Count - 1)];
-			dash.position = (Vector3)(transform.position.ToVector2() + Vector2.Lerp(lowerWayPoint.pos, greaterWayPoint.pos, whichWayPoint - floorWaypoint));
+			dash.position = transform.position.ToVector2() + Vector2.Lerp(lowerWayPoint.pos, greaterWayPoint.pos, whichWayPoint - floorWaypoint);
 			dash.rotation = Quaternion.Lerp(lowerWayPoint.rotation, greaterWayPoint.rotation, whichWayPoint - floorWaypoint);
 			_glows[i].color = ColorFromLength(allModulo);
 		}
@@ -352,8 +352,8 @@ public class PlayerRoute : MonoBehaviour
 		{
 			// Arrow-count dashes extend past the last waypoint along the continued direction,
 			// offset by 0.1 of a dash spacing.
-			_dashes[i].position = (Vector3)((_wayPoints.Count > 0 ? _wayPoints[_wayPoints.Count - 1].pos : new Vector2(0f, 0f)) +
-				_continuedDirection * dashSpace * (i - normalCount + 0.1f) + transform.position.ToVector2());
+			_dashes[i].position = (_wayPoints.Count > 0 ? _wayPoints[_wayPoints.Count - 1].pos : new Vector2(0f, 0f)) +
+				_continuedDirection * dashSpace * (i - normalCount + 0.1f) + transform.position.ToVector2();
 			_dashes[i].rotation = Mathq.QuaternionFromDirection(_continuedDirection);
 			_glows[i].color = ColorFromLength(lastKnownLength);
 		}
@@ -364,8 +364,8 @@ public class PlayerRoute : MonoBehaviour
 				_continuedDirectionDash.parent = _transform;
 				_continuedDirectionDashGlow = _continuedDirectionDash.GetChild(0).GetComponent<SpriteRenderer>();
 			}
-			_continuedDirectionDash.position = (Vector3)((_wayPoints.Count > 0 ? _wayPoints[_wayPoints.Count - 1].pos : new Vector2(0f, 0f)) +
-				_continuedDirection * dashSpace * arrowCount + (_transform.position.ToVector2()));
+			_continuedDirectionDash.position = (_wayPoints.Count > 0 ? _wayPoints[_wayPoints.Count - 1].pos : new Vector2(0f, 0f)) +
+				_continuedDirection * dashSpace * arrowCount + (_transform.position.ToVector2());
 			_continuedDirectionDash.rotation = Mathq.QuaternionFromDirection(_continuedDirection);
 			_continuedDirectionDashGlow.color = ColorFromLength(lastKnownLength);
 			if (_pathIsNew) {
