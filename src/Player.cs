@@ -873,12 +873,12 @@ public class Player: MonoBehaviour
 			{
 				float maxInterceptionChance = 0;
 
-				foreach (var defensivePlayer in _team.Opponent.Players)
+				foreach (var offensivePlayer in _team.Opponent.Players)
 				{
                     // Opposing quarterbacks and linemen are left out of the interception odds.
-                    if (defensivePlayer.CanCatch && !defensivePlayer.IsQuarterback)
+                    if (offensivePlayer.CanCatch && !offensivePlayer.IsQuarterback)
 					{
-						maxInterceptionChance = Mathf.Max(maxInterceptionChance, BlockChance(defensivePlayer));
+						maxInterceptionChance = Mathf.Max(maxInterceptionChance, BlockChance(offensivePlayer));
 					}
 				}
 
