@@ -329,10 +329,10 @@ public class Field : MonoBehaviour
     public void PlayIntroEffect(float timeScale = 1)
     {
         // Sweeps from one end to the other; the last line starts 100/35 ≈ 2.9 s after the first.
-        for (var x = 0; x < hashes.GetLength(1); x++)
+        for (var y = 0; y < hashes.GetLength(1); y++)
         {
-            int fieldY = x - 50;
-            TweenEnlargeYard(fieldY, x / 35f, timeScale);
+            int fieldY = y - 50;
+            TweenEnlargeYard(fieldY, y / 35f, timeScale);
         }
     }
 
